@@ -1,0 +1,88 @@
+using System;
+using System.Windows.Forms;
+
+namespace GxIAPINET
+{
+    public abstract class IGXImageFormatConvert
+    {
+        public IGXImageFormatConvert()
+        {
+        }
+
+        public abstract void SetDstFormat(GX_PIXEL_FORMAT_ENTRY emPixelFormat);
+
+        public abstract GX_PIXEL_FORMAT_ENTRY GetDstFormat();
+
+        public abstract void SetInterpolationType(GX_BAYER_CONVERT_TYPE_LIST emInterpolationType);
+
+        public abstract GX_BAYER_CONVERT_TYPE_LIST GetInterpolationType();
+
+        public abstract void SetAlphaValue(ulong ui64AlphaValue);
+
+        public abstract ulong GetAlphaValue();
+
+        public abstract ulong GetBufferSizeForConversion(ulong ui64SrcWidth, ulong ui64SrcHeight, GX_PIXEL_FORMAT_ENTRY emSrcFormat);
+
+        public abstract ulong GetBufferSizeForConversion(IBaseData objSrcImageData);
+
+        /// <summary>
+        /// The destination buffer is sized by the caller, so nDstBufferSize is expected to come
+        /// from GetBufferSizeForConversion with the same width, height and source format.
+        /// </summary>
+        public abstract void Convert(IntPtr pSrcBuffer, ulong ui64SrcWidth, ulong ui64SrcHeight, GX_PIXEL_FORMAT_ENTRY emSrcFormat, IntPtr pDstBuffer, ulong nDstBufferSize, bool bFlip);
+
+        public abstract void Convert(IBaseData objSrcImageData, IntPtr pDstBuffer, ulong nDstBufferSize, bool bFlip);
+
+        public abstract void Set3DCalibParam(IntPtr pCalibParamBuffer, int nBufferSize);
+
+        public abstract IntPtr Get3DCalibParam();
+
+        public abstract void SetYStep(Double dY);
+
+        public abstract Double GetYStep();
+
+        public abstract void SetValidBits(GX_VALID_BIT_LIST emValidBits);
+
+        public abstract GX_VALID_BIT_LIST GetValidBits();
+    }
+    public abstract class IGXImageSpecialFunction : IDisposable
+    {
+        public IGXImageSpecialFunction()
+        {
+        }
+
+        /// <summary>
+        /// pnLutLength is passed by reference, so an implementation can report back the table
+        /// length alongside filling pLut.
+        /// </summary>
+        public abstract void CalculaLut(int nContrastParam, double dGamma, int nLightness, IntPtr pLut, ref int pnLutLength);
+
+        public abstract void ReadLutFile(String strLutFilePath, IntPtr pLut, ref int pnLutLength);
+
+        private void ReleaseResources()
+        {
+
+        }
+
+        /// <summary>
+        /// Follows the standard dispose pattern: disposing is true only when called through
+        /// Dispose(), so managed cleanup runs on explicit disposal and is skipped on a finalizer
+        /// path.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                ReleaseResources();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // Stops the runtime from finalizing this object after explicit disposal; since the
+            // class declares no finalizer, this matters only for a derived class that adds one.
+            GC.SuppressFinalize(this);
+        }
+    }
+};
