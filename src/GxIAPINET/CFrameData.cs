@@ -13,9 +13,8 @@ namespace GxIAPINET
         /// </summary>
         private const int GX_VALID_BIT_LIST_INIT = (-1);
         /// <summary>
-        /// The unmanaged work buffers below are allocated on first use and then reused for every
-        /// later frame and call. Each one keeps the size worked out from the frame that first
-        /// needed it.
+        /// The unmanaged work buffers below are allocated on first use, sized from that frame, and
+        /// reused until Destroy frees them.
         /// </summary>
         private IntPtr m_pConvertRGB24 = IntPtr.Zero;
         private IntPtr m_pConvertBit8Temp = IntPtr.Zero;
@@ -105,6 +104,28 @@ namespace GxIAPINET
             m_bIsUpdateImgProcess = true;
         }
         
+        /// <summary>
+        /// Frees the work buffers and forgets the cached results, before the object takes its next
+        /// frame. The converter handle stays.
+        /// </summary>
+        public void Destroy()
+        {
+            lock (m_objLocker)
+            {
+                UtilsHelper.FreeHGlobal(ref m_pConvertRGB24);
+                UtilsHelper.FreeHGlobal(ref m_pConvertBit8Temp);
+                UtilsHelper.FreeHGlobal(ref m_pProcessBit8);
+                UtilsHelper.FreeHGlobal(ref m_pProcessRGB24);
+                UtilsHelper.FreeHGlobal(ref m_parrCC);
+                UtilsHelper.FreeHGlobal(ref m_pProLut);
+                m_nLutLength = 0;
+                m_bIsUpdateToRaw8 = true;
+                m_bIsUpdateToRGB24 = true;
+                m_bIsUpdateImgProcess = true;
+                m_chunkDataFeatureCtl = null;
+            }
+        }
+
         public IntPtr GetFrameBuffer()
         {
             return m_pFrameBuffer;
@@ -868,6 +889,23 @@ namespace GxIAPINET
             stMonoImgProcess.fSharpFactor = (float)objCfg.GetSharpenParam();
             stMonoImgProcess.nLutLength = m_nLutLength;
             stMonoImgProcess.pProLut = m_pProLut;
+        }
+
+        /// <summary>
+        /// Fills m_pProLut and m_nLutLength from the configuration's contrast, gamma and
+        /// lightness.
+        /// </summary>
+        private void __GetLut(ref CImageProcessConfig objCfg)
+        {
+            CImageProcessConfig.CalcLut(objCfg.GetContrastParam(), objCfg.GetGammaParam(), objCfg.GetLightnessParam(), ref m_pProLut, ref m_nLutLength);
+        }
+
+        /// <summary>
+        /// Fills m_parrCC from the configuration's colour correction and saturation.
+        /// </summary>
+        private void __CalcCCParam(ref CImageProcessConfig objCfg)
+        {
+            objCfg.CalcCCParam(ref m_parrCC);
         }
 
         /// <summary>

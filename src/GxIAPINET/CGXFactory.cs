@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace GxIAPINET
 {
@@ -521,6 +522,37 @@ namespace GxIAPINET
 
                 m_listGXInterface.Add(cGXInterface);
             }
+        }
+
+        //更新接口下的设备信息
+        private void __UpdateDeviceInfoByInterface(CGXInterface cGXInterface, nint pInterfaceHandle)
+        {
+            uint numDevices = 0;
+            // First call, with a null buffer, only to get the number of devices.
+            ErrorHelper.CheckGxErrorCode(GxIAPI.GXGetInterfaceDeviceList(pInterfaceHandle, IntPtr.Zero, ref numDevices));
+            if (numDevices == 0)
+            {
+                return;
+            }
+
+            int nInfoSize = Marshal.SizeOf(typeof(GX_FULL_DEVICE_INFO));
+            nint pDeviceInfo = Marshal.AllocHGlobal(nInfoSize * (int)numDevices);
+            int status = GxIAPI.GXGetInterfaceDeviceList(pInterfaceHandle, pDeviceInfo, ref numDevices);
+            if (status != (int)GX_STATUS_LIST.GX_STATUS_SUCCESS)
+            {
+                Marshal.FreeHGlobal(pDeviceInfo);
+                ErrorHelper.CheckGxErrorCode(status);
+            }
+
+            for (int i = 0; i < numDevices; i++)
+            {
+                GX_FULL_DEVICE_INFO stDeviceInfo = (GX_FULL_DEVICE_INFO)Marshal.PtrToStructure(pDeviceInfo + nInfoSize * i, typeof(GX_FULL_DEVICE_INFO));
+                CGXDeviceInfo cGXDeviceInfo = new CGXDeviceInfo(stDeviceInfo);
+                cGXDeviceInfo.SetInterface(cGXInterface);
+                m_listGxDeviceInfo.Add(cGXDeviceInfo);
+                cGXInterface.AddUpdateDeviceInfo(cGXDeviceInfo);
+            }
+            Marshal.FreeHGlobal(pDeviceInfo);
         }
 
         //获取interface句柄

@@ -76,6 +76,22 @@ namespace GxIAPINET
         }
 
         /// <summary>
+        /// Destroys the native handle once; a later call creates a new one.
+        /// </summary>
+        public void Dispose()
+        {
+            lock (m_objLockerHandle)
+            {
+                if (IntPtr.Zero != m_hFlatFieldCorrection)
+                {
+                    DxImageProc.DxFFCDestroy(m_hFlatFieldCorrection);
+                    m_hFlatFieldCorrection = IntPtr.Zero;
+                }
+            }
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
         /// Creates the native handle on first use. The lock stops two threads arriving together
         /// from each creating one.
         /// </summary>

@@ -211,6 +211,22 @@ namespace GxIAPINET
         }
 
         /// <summary>
+        /// Destroys the native converter once; a later call creates a new one.
+        /// </summary>
+        public void Dispose()
+        {
+            lock (m_objLockerHandle)
+            {
+                if (IntPtr.Zero != m_hImgFormatConvert)
+                {
+                    DxImageProc.DxImageFormatConvertDestroy(m_hImgFormatConvert);
+                    m_hImgFormatConvert = IntPtr.Zero;
+                }
+            }
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
         /// Creates the native converter on first use. The lock stops concurrent first callers from
         /// each creating one.
         /// </summary>

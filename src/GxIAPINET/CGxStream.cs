@@ -235,6 +235,23 @@ namespace GxIAPINET
             ErrorHelper.CheckGxErrorCode(GxIAPI.GXFlushQueue(m_pDeviceHandleRemote));
         }
 
+        /// <summary>
+        /// Takes the data-stream handle from the driver. Called again on an open stream, and after
+        /// Close, it takes the handles anew and keeps the frame object.
+        /// </summary>
+        public void Open(IntPtr hDevice, UInt32 nStreamIndex)
+        {
+            IntPtr hStream = IntPtr.Zero;
+            ErrorHelper.CheckGxErrorCode(GxIAPI.GXGetDataStreamHandleFromDev(hDevice, nStreamIndex + 1, ref hStream));
+            m_pDeviceHandleRemote = hDevice;
+            m_pDeviceHandleDS = hStream;
+            m_objFeatureControl = new CGXFeatureControl(m_pDeviceHandleDS);
+            if (m_frameData == null)
+            {
+                m_frameData = new CFrameData();
+            }
+        }
+
         public bool IsClosed()
         {
             return (m_pDeviceHandleRemote == IntPtr.Zero);

@@ -139,6 +139,29 @@ namespace GxIAPINET
         }
 
         /// <summary>
+        /// Frees the image buffer from GetImage, the work buffers and the converter handle. Each
+        /// pointer is zeroed as it is freed, so a second call (the finalizer's) does nothing.
+        /// </summary>
+        public override void Destroy()
+        {
+            lock (m_objLocker)
+            {
+                UtilsHelper.FreeHGlobal(ref m_pFrameData.pImgBuf);
+                UtilsHelper.FreeHGlobal(ref m_pConvertRGB24);
+                UtilsHelper.FreeHGlobal(ref m_pConvertBit8Temp);
+                UtilsHelper.FreeHGlobal(ref m_pConvertBit8);
+                UtilsHelper.FreeHGlobal(ref m_pProcessRGB24);
+                UtilsHelper.FreeHGlobal(ref m_parrCC);
+                UtilsHelper.FreeHGlobal(ref m_pProLut);
+                if (IntPtr.Zero != m_hImgFormatConvert)
+                {
+                    DxImageProc.DxImageFormatConvertDestroy(m_hImgFormatConvert);
+                    m_hImgFormatConvert = IntPtr.Zero;
+                }
+            }
+        }
+
+        /// <summary>
         /// 获取图像状态
         /// </summary>
         /// <returns></returns>
@@ -943,6 +966,23 @@ namespace GxIAPINET
                 Buffer.BlockCopy(btTempBuffer, (int)(i * nImageWidth) * (int)channel, btImageBuffer, ((int)nImageHeight - (int)i - 1) * (int)nImageWidth * (int)channel, (int)(nImageWidth * channel));
             }
             Marshal.Copy(btImageBuffer, 0, pImageBuffer, (int)nImageLen);
+        }
+
+        /// <summary>
+        /// Fills m_pProLut and m_nLutLength from the configuration's contrast, gamma and
+        /// lightness.
+        /// </summary>
+        private void __GetLut(ref CImageProcessConfig objCfg)
+        {
+            CImageProcessConfig.CalcLut(objCfg.GetContrastParam(), objCfg.GetGammaParam(), objCfg.GetLightnessParam(), ref m_pProLut, ref m_nLutLength);
+        }
+
+        /// <summary>
+        /// Fills m_parrCC from the configuration's colour correction and saturation.
+        /// </summary>
+        private void __CalcCCParam(ref CImageProcessConfig objCfg)
+        {
+            objCfg.CalcCCParam(ref m_parrCC);
         }
 
         /// chunk data feature control object

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace GxIAPINET
 {
@@ -24,6 +25,11 @@ namespace GxIAPINET
         private const int LIGHTNESS_FACTOR_MAX = 150;
         private const int SATURATION_FACTOR_MAX = 128;
         private const double SHARP_FACTOR_MAX = 5.0;
+
+        /// <summary>
+        /// Bytes of the colour-correction array: a 3x3 matrix of Int16.
+        /// </summary>
+        private const byte CC_PARAM_LENGTH = 3 * 3 * 2;
 
         /// <summary>
         /// Builds an identity colour transform, then fills the gamma and contrast tables before the
@@ -328,8 +334,16 @@ namespace GxIAPINET
             __GetLut();
         }
 
+        /// <summary>
+        /// Frees the tables and the colour-correction array; a later setter builds them again.
+        /// </summary>
         public override void Destory()
         {
+            UtilsHelper.FreeHGlobal(ref m_pGammaLut);
+            UtilsHelper.FreeHGlobal(ref m_pContrasrLut);
+            UtilsHelper.FreeHGlobal(ref m_parrCC);
+            UtilsHelper.FreeHGlobal(ref m_pProLut);
+            m_nLutLength = 0;
         }
 
         public bool IsColorFilter()
@@ -462,6 +476,74 @@ namespace GxIAPINET
             stConfig.m_bColorFilter = this.m_bColorFilter;
             return stConfig;
         }
+        /// <summary>
+        /// Builds the combined contrast, gamma and lightness table into pLut, allocating it on
+        /// first use.
+        /// </summary>
+        public static void CalcLut(int nContrast, double dGamma, int nLightness, ref IntPtr pLut, ref UInt16 nLutLength)
+        {
+            UInt32 nLength = 0;
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxCalcCameraLutBuffer(nContrast, dGamma, nLightness, IntPtr.Zero, ref nLength), "DxCalcCameraLutBuffer");
+            if (IntPtr.Zero == pLut)
+            {
+                pLut = Marshal.AllocHGlobal((int)nLength);
+            }
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxCalcCameraLutBuffer(nContrast, dGamma, nLightness, pLut, ref nLength), "DxCalcCameraLutBuffer");
+            nLutLength = (UInt16)nLength;
+        }
+
+        /// <summary>
+        /// Fills parrCC (3x3 Int16, allocated on first use) from the user matrix in user mode,
+        /// otherwise from the camera parameter, and from the saturation.
+        /// </summary>
+        public void CalcCCParam(ref IntPtr parrCC)
+        {
+            if (IntPtr.Zero == parrCC)
+            {
+                parrCC = Marshal.AllocHGlobal(CC_PARAM_LENGTH);
+            }
+            if (m_bIsUserSetMode)
+            {
+                ErrorHelper.CheckDxErrorCode(DxImageProc.DxCalcUserSetCCParam(ref m_stColorTransformFactor, (short)m_nSaturationFactor, parrCC, CC_PARAM_LENGTH), "DxCalcUserSetCCParam");
+            }
+            else
+            {
+                ErrorHelper.CheckDxErrorCode(DxImageProc.DxCalcCCParam(GetColorCorrectionParam(), (short)m_nSaturationFactor, parrCC, CC_PARAM_LENGTH), "DxCalcCCParam");
+            }
+        }
+
+        private void __SetGammatLut()
+        {
+            int nLength = 0;
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxGetGammatLut(m_dGammaFactor, IntPtr.Zero, ref nLength), "DxGetGammatLut");
+            if (IntPtr.Zero == m_pGammaLut)
+            {
+                m_pGammaLut = Marshal.AllocHGlobal(nLength);
+            }
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxGetGammatLut(m_dGammaFactor, m_pGammaLut, ref nLength), "DxGetGammatLut");
+        }
+
+        private void __SetContrastLut()
+        {
+            int nLength = 0;
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxGetContrastLut(m_nContrastFactor, IntPtr.Zero, ref nLength), "DxGetContrastLut");
+            if (IntPtr.Zero == m_pContrasrLut)
+            {
+                m_pContrasrLut = Marshal.AllocHGlobal(nLength);
+            }
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxGetContrastLut(m_nContrastFactor, m_pContrasrLut, ref nLength), "DxGetContrastLut");
+        }
+
+        private void __CalcCCParam()
+        {
+            CalcCCParam(ref m_parrCC);
+        }
+
+        private void __GetLut()
+        {
+            CalcLut(m_nContrastFactor, m_dGammaFactor, m_nLightnessFactor, ref m_pProLut, ref m_nLutLength);
+        }
+
         /// <summary>
         /// Lock object handed out by GetMutex for callers to serialise access.
         /// </summary>

@@ -547,6 +547,8 @@ namespace GxIAPINET
         public Byte[] chDisplayName;      /// USB3.0相机接口显示名
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = GX_INFO_LENGTH.BYTE_64)]
         public Byte[] chSerialNumber;     /// USB3.0相机接口SN号
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = GX_INFO_LENGTH.BYTE_256)]
+        public Byte[] szDescription;      /// U3V相机接口描述
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = GX_INFO_LENGTH.BYTE_64)]
         public UInt32[] nReserved;        /// 预留
     };
@@ -564,6 +566,8 @@ namespace GxIAPINET
         public Byte[] chDisplayName;      /// USB2.0相机接口显示名
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = GX_INFO_LENGTH.BYTE_64)]
         public Byte[] chSerialNumber;     /// USB2.0相机接口SN号
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = GX_INFO_LENGTH.BYTE_256)]
+        public Byte[] szDescription;      /// USB2.0相机接口描述
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = GX_INFO_LENGTH.BYTE_64)]
         public UInt32[] nReserved;        /// 预留
     };
@@ -590,7 +594,11 @@ namespace GxIAPINET
          * \struct ifInfo
          * \brief 采集卡信息
          */
-        [StructLayout(LayoutKind.Explicit)]
+        /// <summary>
+        /// Size sets the union to 1024 bytes. A reserved array member would share its managed
+        /// slot with the first array of every member and replace it on unmarshalling.
+        /// </summary>
+        [StructLayout(LayoutKind.Explicit, Size = 1024)]
         public struct IFInfo
         {
             /// <summary>
@@ -604,12 +612,6 @@ namespace GxIAPINET
             public GX_U3V_SPECIAL_INTERFACE_INFO    stU3VIFInfo;            /// U3.0口采集卡信息
             [FieldOffset(0)]
             public GX_USB_SPECIAL_INTERFACE_INFO    stUSBIFInfo;            /// U2.0口采集卡信息
-            /// <summary>
-            /// 256 UInt32 values, 1024 bytes, set the minimum size of this union.
-            /// </summary>
-            [FieldOffset(0)]
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
-            public UInt32[] nReserved;                 /// 预留
         }
     };
 
@@ -936,5 +938,260 @@ namespace GxIAPINET
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = GX_INFO_LENGTH.BYTE_64)]
         public Int32[] arrReserved;
+    };
+
+    /// <summary>
+    /// Status codes of the driver. The wrappers also use them directly; -15 stands for a failed
+    /// memory allocation.
+    /// </summary>
+    public enum GX_STATUS_LIST
+    {
+        GX_STATUS_SUCCESS = 0,
+        GX_STATUS_ERROR = -1,
+        GX_STATUS_NOT_FOUND_DEVICE = -3,
+        GX_STATUS_OFFLINE = -4,
+        GX_STATUS_INVALID_PARAMETER = -5,
+        GX_STATUS_INVALID_HANDLE = -6,
+        GX_STATUS_INVALID_CALL = -7,
+        GX_STATUS_INVALID_ACCESS = -8,
+        GX_STATUS_OUT_OF_RANGE = -11,
+        GX_STATUS_NOT_IMPLEMENTED = -12,
+        GX_STATUS_NOT_INIT_API = -13,
+        GX_STATUS_TIMEOUT = -14,
+        GX_STATUS_NULL_POINTER = -16,
+    }
+
+    /// <summary>
+    /// GenICam PFNC pixel format codes: bits 24-31 say mono (0x01) or colour (0x02), bits 16-23
+    /// give the bits per pixel. Bayer formats count as mono there.
+    /// </summary>
+    public enum GX_PIXEL_FORMAT_ENTRY
+    {
+        GX_PIXEL_FORMAT_UNDEFINED = 0,
+        GX_PIXEL_FORMAT_MONO8 = 0x01080001,
+        GX_PIXEL_FORMAT_MONO10 = 0x01100003,
+        GX_PIXEL_FORMAT_MONO12 = 0x01100005,
+        GX_PIXEL_FORMAT_MONO16 = 0x01100007,
+        GX_PIXEL_FORMAT_MONO10_PACKED = 0x010C0004,
+        GX_PIXEL_FORMAT_MONO12_PACKED = 0x010C0006,
+        GX_PIXEL_FORMAT_BAYER_GR8 = 0x01080008,
+        GX_PIXEL_FORMAT_BAYER_RG8 = 0x01080009,
+        GX_PIXEL_FORMAT_BAYER_GB8 = 0x0108000A,
+        GX_PIXEL_FORMAT_BAYER_BG8 = 0x0108000B,
+        GX_PIXEL_FORMAT_BAYER_GR10 = 0x0110000C,
+        GX_PIXEL_FORMAT_BAYER_RG10 = 0x0110000D,
+        GX_PIXEL_FORMAT_BAYER_GB10 = 0x0110000E,
+        GX_PIXEL_FORMAT_BAYER_BG10 = 0x0110000F,
+        GX_PIXEL_FORMAT_BAYER_GR12 = 0x01100010,
+        GX_PIXEL_FORMAT_BAYER_RG12 = 0x01100011,
+        GX_PIXEL_FORMAT_BAYER_GB12 = 0x01100012,
+        GX_PIXEL_FORMAT_BAYER_BG12 = 0x01100013,
+        GX_PIXEL_FORMAT_BAYER_GR12_PACKED = 0x010C002A,
+        GX_PIXEL_FORMAT_BAYER_RG12_PACKED = 0x010C002B,
+        GX_PIXEL_FORMAT_BAYER_GB12_PACKED = 0x010C002C,
+        GX_PIXEL_FORMAT_BAYER_BG12_PACKED = 0x010C002D,
+        GX_PIXEL_FORMAT_RGB8 = 0x02180014,
+        GX_PIXEL_FORMAT_BGR8 = 0x02180015,
+        GX_PIXEL_FORMAT_RGBA8 = 0x02200016,
+        GX_PIXEL_FORMAT_BGRA8 = 0x02200017,
+        GX_PIXEL_FORMAT_YUV422_8 = 0x0210001F,
+    }
+
+    /// <summary>
+    /// Bayer interpolation: 0 nearest neighbour, 1 bilinear.
+    /// </summary>
+    public enum GX_BAYER_CONVERT_TYPE_LIST
+    {
+        GX_RAW2RGB_NEIGHBOUR = 0,
+        GX_RAW2RGB_BILINEAR = 1,
+    }
+
+    /// <summary>
+    /// Which 8 bits of a wider sample are kept: GX_BIT_n_m keeps bits n to m.
+    /// </summary>
+    public enum GX_VALID_BIT_LIST
+    {
+        GX_BIT_0_7 = 0,
+        GX_BIT_1_8 = 1,
+        GX_BIT_2_9 = 2,
+        GX_BIT_3_10 = 3,
+        GX_BIT_4_11 = 4,
+        GX_BIT_5_12 = 5,
+        GX_BIT_6_13 = 6,
+        GX_BIT_7_14 = 7,
+        GX_BIT_8_15 = 8,
+    }
+
+    public enum GX_FRAME_STATUS_LIST
+    {
+        GX_FRAME_STATUS_SUCCESS = 0,
+    }
+
+    public enum GX_DEVICE_CLASS_LIST
+    {
+        GX_DEVICE_CLASS_UNKNOWN = 0,
+        GX_DEVICE_CLASS_USB2 = 1,
+        GX_DEVICE_CLASS_GEV = 2,
+        GX_DEVICE_CLASS_U3V = 3,
+        GX_DEVICE_CLASS_SMART = 4,
+        GX_DEVICE_CLASS_CXP = 5,
+    }
+
+    /// <summary>
+    /// What another open of the camera may do at the time of enumeration.
+    /// </summary>
+    public enum GX_ACCESS_STATUS
+    {
+        GX_ACCESS_STATUS_UNKNOWN = 0,
+        GX_ACCESS_STATUS_READWRITE = 1,
+        GX_ACCESS_STATUS_READONLY = 2,
+        GX_ACCESS_STATUS_NOACCESS = 3,
+    }
+
+    public enum GX_ACCESS_MODE
+    {
+        GX_ACCESS_READONLY = 2,
+        GX_ACCESS_CONTROL = 3,
+        GX_ACCESS_EXCLUSIVE = 4,
+    }
+
+    public enum GX_OPEN_MODE
+    {
+        GX_OPEN_SN = 0,
+        GX_OPEN_IP = 1,
+        GX_OPEN_MAC = 2,
+        GX_OPEN_USERID = 3,
+    }
+
+    /// <summary>
+    /// Transport layer types; bit flags, so UpdateAllDeviceListEx takes a mask of them.
+    /// </summary>
+    [Flags]
+    public enum GX_TL_TYPE_LIST
+    {
+        GX_TL_TYPE_UNKNOWN = 0,
+        GX_TL_TYPE_GEV = 0x1,
+        GX_TL_TYPE_U3V = 0x2,
+        GX_TL_TYPE_USB = 0x4,
+        GX_TL_TYPE_CXP = 0x8,
+    }
+
+    public enum GX_FEATURE_TYPE
+    {
+        GX_FEATURE_INT = 1,
+        GX_FEATURE_FLOAT = 2,
+        GX_FEATURE_ENUM = 3,
+        GX_FEATURE_BOOL = 4,
+        GX_FEATURE_STRING = 5,
+        GX_FEATURE_BUFFER = 6,
+        GX_FEATURE_COMMAND = 7,
+    }
+
+    /// <summary>
+    /// NI: not implemented; UNDEF: not yet known.
+    /// </summary>
+    public enum GX_NODE_ACCESS_MODE
+    {
+        GX_NODE_ACCESS_MODE_NI = 0,
+        GX_NODE_ACCESS_MODE_WO = 1,
+        GX_NODE_ACCESS_MODE_RO = 2,
+        GX_NODE_ACCESS_MODE_RW = 3,
+        GX_NODE_ACCESS_MODE_UNDEF = 4,
+    }
+
+    /// <summary>
+    /// STATIC applies the given address, mask, gateway and user ID; DEFAULT returns the camera to
+    /// its power-up address.
+    /// </summary>
+    public enum GX_IP_CONFIGURE_MODE
+    {
+        GX_IP_CONFIGURE_STATIC = 1,
+        GX_IP_CONFIGURE_DEFAULT = 2,
+    }
+
+    /// <summary>
+    /// RECONNECT drops and restores the link; RESET also returns every feature to its power-up
+    /// value.
+    /// </summary>
+    public enum GX_RESET_DEVICE_MODE
+    {
+        GX_RESET_DEVICE_RECONNECT = 1,
+        GX_RESET_DEVICE_RESET = 2,
+    }
+
+    /// <summary>
+    /// Names the camera to open: pszContent is read as the mode says (SN, IP, MAC or user ID).
+    /// </summary>
+    internal struct GX_OPEN_PARAM
+    {
+        [MarshalAs(UnmanagedType.LPStr)]
+        public string pszContent;
+        public GX_OPEN_MODE openMode;
+        public GX_ACCESS_MODE accessMode;
+    };
+
+    /// <summary>
+    /// 字符串类型值结构体
+    /// </summary>
+    internal struct GX_STRING_VALUE
+    {
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = GX_INFO_LENGTH.BYTE_256)]
+        public string strCurValue;   /// 当前值
+        public Int64 nMaxLength;     /// 最大长度
+    };
+
+    /// <summary>
+    /// One register field of a stacked port access: Size bytes at Address, read into or written
+    /// from pBuffer.
+    /// </summary>
+    public struct GX_REGISTER_STACK_ENTRY
+    {
+        public UInt64 Address;
+        public IntPtr pBuffer;
+        public UInt64 Size;
+    };
+
+    /// <summary>
+    /// Raw8转Mono8图像处理结构体, laid out like COLOR_IMG_PROCESS without the colour fields.
+    /// </summary>
+    internal struct MONO_IMG_PROCESS
+    {
+        public Byte bDefectivePixelCorrect;
+        public Byte bSharpness;
+        public Byte bAccelerate;
+        public float fSharpFactor;
+        public IntPtr pProLut;
+        public UInt16 nLutLength;
+    };
+
+    /// <summary>
+    /// Image geometry for static defect correction, as the caller fills it.
+    /// </summary>
+    public struct GX_STATIC_DEFECT_CORRECTION
+    {
+        public UInt32 nImgWidth;
+        public UInt32 nImgHeight;
+        public UInt32 nImgOffsetX;
+        public UInt32 nImgOffsetY;
+        /// <summary>
+        /// Full sensor width; defect positions are counted on it.
+        /// </summary>
+        public UInt32 nImgWidthMax;
+        public GX_ACTUAL_BITS emActualBits;
+        public GX_PIXEL_COLOR_FILTER nBayerType;
+    };
+
+    /// <summary>
+    /// Native layout of GX_STATIC_DEFECT_CORRECTION.
+    /// </summary>
+    internal struct STATIC_DEFECT_CORRECTION
+    {
+        public UInt32 nImgWidth;
+        public UInt32 nImgHeight;
+        public UInt32 nImgOffsetX;
+        public UInt32 nImgOffsetY;
+        public UInt32 nImgWidthMax;
+        public GX_ACTUAL_BITS emActualBits;
+        public GX_PIXEL_COLOR_FILTER nBayerType;
     };
 }

@@ -1,6 +1,5 @@
 namespace GxIAPINET
 {
-    using Microsoft.VisualC;
 
     public delegate void DeviceAutoConnectDelegate(object objUserParam, GX_AUTO_CONNECTION_STATUS_ENTRY emAutoConnectStatus);
 

@@ -43,6 +43,19 @@ namespace GxIAPINET
         /// Argument order differs from Buffer.MemoryCopy: destSize is the destination capacity, and
         /// the copy throws if srcSize exceeds it.
         /// </summary>
+        /// <summary>
+        /// Frees a block from Marshal.AllocHGlobal and zeroes the pointer, so a second call does
+        /// nothing.
+        /// </summary>
+        public static void FreeHGlobal(ref IntPtr pBuffer)
+        {
+            if (pBuffer != IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(pBuffer);
+                pBuffer = IntPtr.Zero;
+            }
+        }
+
         public static unsafe void Memcpy(IntPtr source, long srcSize, IntPtr dest, long destSize)
         {
             System.Buffer.MemoryCopy(source.ToPointer(), dest.ToPointer(), destSize, srcSize);

@@ -1,0 +1,24 @@
+using System;
+
+namespace GxIAPINET
+{
+    /// <summary>
+    /// An integer feature.
+    /// </summary>
+    public abstract class IIntFeature
+    {
+        public IIntFeature()
+        {
+        }
+
+        public abstract Int64 GetMin();
+
+        public abstract Int64 GetMax();
+
+        public abstract Int64 GetInc();
+
+        public abstract Int64 GetValue();
+
+        public abstract void SetValue(Int64 nValue);
+    }
+}
