@@ -1,0 +1,198 @@
+using System;
+using System.Runtime.InteropServices;
+using GxIAPINET;
+using Xunit;
+
+namespace GxIAPINET.Tests
+{
+    /// <summary>
+    /// Job 18 (the format converter) and job 13 (a frame's pixels and conversions). Expected bytes
+    /// come from the stand-ins' rules: the camera's sample(x, y, n) and the converter's valid
+    /// bits, demosaic, flip and alpha (stubs/dximageproc/dx_convert.c).
+    /// </summary>
+    public class ConvertTests : TestBase
+    {
+        private const int W = 8, H = 6;
+
+        [Fact]
+        public void FormatConvertConvertsWithItsSettings()
+        {
+            IGXImageFormatConvert objConvert = Factory.CreateImageFormatConvert();
+            objConvert.SetDstFormat(GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_RGBA8);
+            objConvert.SetInterpolationType(GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_BILINEAR);
+            objConvert.SetAlphaValue(7);
+            objConvert.SetValidBits(GX_VALID_BIT_LIST.GX_BIT_4_11);
+            Assert.Equal(GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_RGBA8, objConvert.GetDstFormat());
+            Assert.Equal(GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_BILINEAR, objConvert.GetInterpolationType());
+            Assert.Equal(7UL, objConvert.GetAlphaValue());
+            Assert.Equal(GX_VALID_BIT_LIST.GX_BIT_4_11, objConvert.GetValidBits());
+            ulong nSize = objConvert.GetBufferSizeForConversion(W, H, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BAYER_GB12);
+            Assert.Equal((ulong)(W * H * 4), nSize);
+
+            // A 12-bit GB Bayer image in 16-bit words, bits 4..11 kept, demosaiced, flipped.
+            byte[] src = Words(W, H, (x, y) => Sample(x, y, 3, 12));
+            byte[] raw = Plane(W, H, (x, y) => Sample(x, y, 3, 12) >> 4);
+            byte[] dst = ConvertBuffer(objConvert, src, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BAYER_GB12, (int)nSize, true);
+            Assert.Equal(Expect((x, y) => Demosaic(raw, W, H, "GBRG", true, x, y), "RGBA", true, 7), dst);
+
+            IntPtr pCalib = Marshal.AllocHGlobal(16);
+            try
+            {
+                objConvert.Set3DCalibParam(pCalib, 16);
+                Assert.Equal(pCalib, objConvert.Get3DCalibParam());
+                objConvert.SetYStep(0.5);
+                Assert.Equal(0.5, objConvert.GetYStep());
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pCalib);
+            }
+
+            // Dispose releases the native converter; the next call works on a fresh one.
+            ((IDisposable)objConvert).Dispose();
+            Assert.Equal(GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_UNDEFINED, objConvert.GetDstFormat());
+            ((IDisposable)objConvert).Dispose();
+        }
+
+        [Fact]
+        public void FormatConvertRefusesWhatItCannotDo()
+        {
+            IGXImageFormatConvert objConvert = Factory.CreateImageFormatConvert();
+            IntPtr pBuf = Marshal.AllocHGlobal(W * H * 4);
+            try
+            {
+                // No destination format yet: nothing to size for.
+                Fails(GX_STATUS_LIST.GX_STATUS_ERROR, () => objConvert.GetBufferSizeForConversion(W, H, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_MONO8));
+                Fails(GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, () => objConvert.SetAlphaValue(256));
+                Fails(GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, () => objConvert.Convert(IntPtr.Zero, W, H, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_MONO8, pBuf, W * H, false));
+                Fails(GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, () => objConvert.Convert(pBuf, W, H, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_MONO8, pBuf, 0, false));
+                Fails(GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, () => objConvert.Set3DCalibParam(IntPtr.Zero, 4));
+                Fails(GX_STATUS_LIST.GX_STATUS_ERROR, () => objConvert.SetYStep(0));
+
+                // Mono to Bayer, a destination one byte short, bits beyond an 8-bit sample.
+                objConvert.SetDstFormat(GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BAYER_RG8);
+                Fails(GX_STATUS_LIST.GX_STATUS_ERROR, () => objConvert.Convert(pBuf, W, H, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_MONO8, pBuf, W * H, false));
+                objConvert.SetDstFormat(GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8);
+                Fails(GX_STATUS_LIST.GX_STATUS_ERROR, () => objConvert.Convert(pBuf, W, H, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_RGB8, pBuf, W * H * 3 - 1, false));
+                objConvert.SetValidBits(GX_VALID_BIT_LIST.GX_BIT_2_9);
+                Fails(GX_STATUS_LIST.GX_STATUS_ERROR, () => objConvert.Convert(pBuf, W, H, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_MONO8, pBuf, W * H * 3, false));
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pBuf);
+                ((IDisposable)objConvert).Dispose();
+            }
+        }
+
+        // ---- predictions from the stand-ins' rules ----
+
+        /// <summary>
+        /// The camera's sample(x, y, n) at d bits.
+        /// </summary>
+        private static int Sample(int x, int y, int n, int d)
+        {
+            return (67 * x + 131 * y + 29 * n) % (1 << d);
+        }
+
+        private static byte[] Plane(int w, int h, Func<int, int, int> value)
+        {
+            byte[] b = new byte[w * h];
+            for (int i = 0; i < b.Length; i++)
+            {
+                b[i] = (byte)value(i % w, i / w);
+            }
+            return b;
+        }
+
+        private static byte[] Words(int w, int h, Func<int, int, int> value)
+        {
+            byte[] b = new byte[w * h * 2];
+            for (int i = 0; i < w * h; i++)
+            {
+                BitConverter.GetBytes((ushort)value(i % w, i / w)).CopyTo(b, 2 * i);
+            }
+            return b;
+        }
+
+        private static int Mirror(int v, int n)
+        {
+            return v < 0 ? 1 : v >= n ? n - 2 : v;
+        }
+
+        /// <summary>
+        /// R, G, B of pixel (x, y) of an 8-bit Bayer image whose 2x2 cell is written as e.g.
+        /// "RGGB": neighbour takes the cell's samples (G their mean), bilinear the pixel's own
+        /// sample and the mean of each other colour among its 8 mirrored neighbours.
+        /// </summary>
+        private static int[] Demosaic(byte[] raw, int w, int h, string cfa, bool bBilinear, int x, int y)
+        {
+            int[] sum = new int[3], cnt = new int[3];
+            for (int dy = bBilinear ? -1 : 0; dy <= 1; dy++)
+            {
+                for (int dx = bBilinear ? -1 : 0; dx <= 1; dx++)
+                {
+                    int xx = bBilinear ? Mirror(x + dx, w) : (x & ~1) + dx;
+                    int yy = bBilinear ? Mirror(y + dy, h) : (y & ~1) + dy;
+                    if (bBilinear && dx == 0 && dy == 0)
+                    {
+                        continue;
+                    }
+                    int c = "RGB".IndexOf(cfa[(yy & 1) * 2 + (xx & 1)]);
+                    sum[c] += raw[yy * w + xx];
+                    cnt[c]++;
+                }
+            }
+            if (bBilinear)
+            {
+                int own = "RGB".IndexOf(cfa[(y & 1) * 2 + (x & 1)]);
+                sum[own] = raw[y * w + x];
+                cnt[own] = 1;
+            }
+            return new int[] { sum[0] / cnt[0], sum[1] / cnt[1], sum[2] / cnt[2] };
+        }
+
+        /// <summary>
+        /// A W x H image of the channels in order ("BGR", "RGBA", ...), rows reversed on flip.
+        /// </summary>
+        private static byte[] Expect(Func<int, int, int[]> rgbAt, string order, bool bFlip, byte alpha = 255)
+        {
+            byte[] b = new byte[W * H * order.Length];
+            int i = 0;
+            for (int y = 0; y < H; y++)
+            {
+                for (int x = 0; x < W; x++)
+                {
+                    int[] rgb = rgbAt(x, bFlip ? H - 1 - y : y);
+                    foreach (char ch in order)
+                    {
+                        b[i++] = ch == 'A' ? alpha : (byte)rgb["RGB".IndexOf(ch)];
+                    }
+                }
+            }
+            return b;
+        }
+
+        private static byte[] Read(IntPtr p, int nSize)
+        {
+            byte[] b = new byte[nSize];
+            Marshal.Copy(p, b, 0, nSize);
+            return b;
+        }
+
+        private static byte[] ConvertBuffer(IGXImageFormatConvert objConvert, byte[] src, GX_PIXEL_FORMAT_ENTRY emFormat, int nDstSize, bool bFlip)
+        {
+            IntPtr pSrc = Marshal.AllocHGlobal(src.Length), pDst = Marshal.AllocHGlobal(nDstSize);
+            try
+            {
+                Marshal.Copy(src, 0, pSrc, src.Length);
+                objConvert.Convert(pSrc, W, H, emFormat, pDst, (ulong)nDstSize, bFlip);
+                return Read(pDst, nDstSize);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pSrc);
+                Marshal.FreeHGlobal(pDst);
+            }
+        }
+    }
+}
