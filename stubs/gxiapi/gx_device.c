@@ -105,6 +105,8 @@ GX_API int GXGetInterfaceNum(uint32_t *num)
 {
     GX_LOCKED();
     GX_CHECK_INIT();
+    if (!num)
+        return gx_fail(GX_STATUS_INVALID_PARAMETER, "Interface count pointer is NULL");
     *num = 0;
     for (int i = 0; i < GX_INTERFACE_COUNT; i++)
         *num += gx_interfaces[i].listed;
@@ -150,6 +152,8 @@ GX_API int GxGetInterfaceSpecialInfo(uint32_t index, GX_INTERFACE_SPECIAL_INFO *
     int st = interface_at(index, &f);
     if (st)
         return st;
+    if (!info)
+        return gx_fail(GX_STATUS_INVALID_PARAMETER, "Interface info pointer is NULL");
     fill_interface_info(f, info);
     return GX_STATUS_SUCCESS;
 }
@@ -161,6 +165,8 @@ GX_API int GXGetInterfaceHandle(uint32_t index, void **handle)
     int st = interface_at(index, &f);
     if (st)
         return st;
+    if (!handle)
+        return gx_fail(GX_STATUS_INVALID_PARAMETER, "Interface handle pointer is NULL");
     *handle = &f->map;
     return GX_STATUS_SUCCESS;
 }
@@ -315,6 +321,8 @@ GX_API int GXGetParentInterfaceFromDev(void *handle, void **iface)
     int st = gx_session_of(handle, &s);
     if (st)
         return st;
+    if (!iface)
+        return gx_fail(GX_STATUS_INVALID_PARAMETER, "Interface handle pointer is NULL");
     *iface = &s->dev->iface->map;
     return GX_STATUS_SUCCESS;
 }
@@ -326,6 +334,8 @@ GX_API int GXGetLocalDeviceHandleFromDev(void *handle, void **local)
     int st = gx_session_of(handle, &s);
     if (st)
         return st;
+    if (!local)
+        return gx_fail(GX_STATUS_INVALID_PARAMETER, "Local device handle pointer is NULL");
     *local = &s->dev->local;
     return GX_STATUS_SUCCESS;
 }
@@ -337,6 +347,8 @@ GX_API int GXGetInterfaceInfoByDeviceHandle(void *handle, GX_INTERFACE_SPECIAL_I
     int st = gx_session_of(handle, &s);
     if (st)
         return st;
+    if (!info)
+        return gx_fail(GX_STATUS_INVALID_PARAMETER, "Interface info pointer is NULL");
     fill_interface_info(s->dev->iface, info);
     return GX_STATUS_SUCCESS;
 }
@@ -348,6 +360,8 @@ GX_API int GXGetDataStreamNumFromDev(void *handle, uint32_t *num)
     int st = gx_session_of(handle, &s);
     if (st)
         return st;
+    if (!num)
+        return gx_fail(GX_STATUS_INVALID_PARAMETER, "Stream count pointer is NULL");
     *num = 1;
     return GX_STATUS_SUCCESS;
 }
@@ -359,6 +373,8 @@ GX_API int GXGetDataStreamHandleFromDev(void *handle, uint32_t index, void **str
     int st = gx_session_of(handle, &s);
     if (st)
         return st;
+    if (!stream)
+        return gx_fail(GX_STATUS_INVALID_PARAMETER, "Stream handle pointer is NULL");
     if (index != 1)
         return gx_fail(GX_STATUS_OUT_OF_RANGE, "Device %s has no data stream %u", s->dev->sn, index);
     *stream = &s->dev->stream;

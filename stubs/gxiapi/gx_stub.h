@@ -116,6 +116,8 @@ typedef struct gx_device {
     int offline;
     int grabbing;
     int readonly_opens, control_open, exclusive_open;
+    uint32_t ip, mask, gateway;         /* persistent configuration: the power-up address (GigE) ... */
+    char user_id[GX_STRING_MAX];        /* ... and DeviceUserID (gx_gige.c) */
     gx_nodemap remote, local, stream;
 } gx_device;
 
@@ -162,6 +164,7 @@ void gx_nodemap_init(gx_nodemap *map, int kind, gx_device *dev, const gx_feature
 /* The simulated world (gx_world.c): every camera back in its power-up state. */
 void gx_world_reset(void);
 void gx_device_powerup(gx_device *dev);
+void gx_device_factory_config(gx_device *dev);
 void gx_ip_string(uint32_t ip, char *buf, size_t size);
 void gx_mac_string(uint64_t mac, char *buf, size_t size);
 

@@ -14,7 +14,8 @@
  * ExposureTime 10000 us and Gain 0 dB. ColorCorrectionParam (colour camera only) packs a 3x3
  * matrix, row by row, as nine 7-bit two's-complement entries in units of 1/32 (entry k in bits
  * 7k..7k+6): here 40/32 on the diagonal and -4/32 elsewhere, so grey stays grey.
- * Every address lies in 127.0.0.0/8; nothing is ever sent.
+ * The addresses and user IDs above are the factory configuration; GXGigEIpConfiguration changes
+ * the GigE camera's (gx_gige.c). Every address lies in 127.0.0.0/8; nothing is ever sent.
  */
 #include <stdio.h>
 #include <string.h>
@@ -117,16 +118,38 @@ static const gx_feature u3v_interface_features[] = {
 
 #define COUNT(a) ((int)(sizeof(a) / sizeof((a)[0])))
 
-/* The camera's features at their starting values, its opens and state cleared. */
-void gx_device_powerup(gx_device *dev)
+static void init_camera_maps(gx_device *dev, gx_nodemap *remote, gx_nodemap *local)
 {
     if (dev->index == 0) {
-        gx_nodemap_init(&dev->remote, MAP_REMOTE, dev, color_remote, COUNT(color_remote));
-        gx_nodemap_init(&dev->local, MAP_LOCAL, dev, color_local, COUNT(color_local));
+        gx_nodemap_init(remote, MAP_REMOTE, dev, color_remote, COUNT(color_remote));
+        gx_nodemap_init(local, MAP_LOCAL, dev, color_local, COUNT(color_local));
     } else {
-        gx_nodemap_init(&dev->remote, MAP_REMOTE, dev, mono_remote, COUNT(mono_remote));
-        gx_nodemap_init(&dev->local, MAP_LOCAL, dev, mono_local, COUNT(mono_local));
+        gx_nodemap_init(remote, MAP_REMOTE, dev, mono_remote, COUNT(mono_remote));
+        gx_nodemap_init(local, MAP_LOCAL, dev, mono_local, COUNT(mono_local));
     }
+}
+
+/* The camera's persistent configuration as it leaves the factory: the address and user ID of
+ * the tables above. */
+void gx_device_factory_config(gx_device *dev)
+{
+    static gx_nodemap remote, local;    /* scratch, under gx_mutex */
+    init_camera_maps(dev, &remote, &local);
+    dev->ip = (uint32_t)gx_int(&local, "GevDeviceIPAddress");
+    dev->mask = (uint32_t)gx_int(&local, "GevDeviceSubnetMask");
+    dev->gateway = (uint32_t)gx_int(&local, "GevDeviceGateway");
+    snprintf(dev->user_id, sizeof dev->user_id, "%s", gx_find(&remote, "DeviceUserID")->s);
+}
+
+/* The camera's features at their starting values, its address and DeviceUserID those of its
+ * persistent configuration (gx_gige.c), not grabbing. */
+void gx_device_powerup(gx_device *dev)
+{
+    init_camera_maps(dev, &dev->remote, &dev->local);
+    gx_set_string(&dev->remote, "DeviceUserID", dev->user_id);
+    gx_set_int(&dev->local, "GevDeviceIPAddress", dev->ip);
+    gx_set_int(&dev->local, "GevDeviceSubnetMask", dev->mask);
+    gx_set_int(&dev->local, "GevDeviceGateway", dev->gateway);
     gx_nodemap_init(&dev->stream, MAP_STREAM, dev, stream_features, COUNT(stream_features));
     dev->grabbing = 0;
 }
@@ -155,6 +178,7 @@ void gx_world_reset(void)
     for (int i = 0; i < GX_DEVICE_COUNT; i++) {
         gx_devices[i] = devs[i];
         gx_devices[i].iface = &gx_interfaces[i];
+        gx_device_factory_config(&gx_devices[i]);
         gx_device_powerup(&gx_devices[i]);
     }
     memset(gx_sessions, 0, sizeof gx_sessions);
