@@ -158,6 +158,16 @@ int64_t gx_int(gx_nodemap *map, const char *name);        /* INT, BOOL or ENUM v
 void gx_set_int(gx_nodemap *map, const char *name, int64_t value);
 void gx_set_string(gx_nodemap *map, const char *name, const char *value);
 void gx_nodemap_init(gx_nodemap *map, int kind, gx_device *dev, const gx_feature *features, int count);
+/* A value as text (feature files), and a write of such text by the feature rules (or, with write
+ * 0, only the checks). The caller holds gx_mutex. */
+int gx_value_text(const gx_feature *f, char *buf, size_t size);
+int gx_set_text(gx_nodemap *map, const char *name, const char *text, int write);
+
+/* Feature callbacks (gx_callback.c): gx_hook_feature_changed queues them for the writing thread,
+ * which runs them with gx_callbacks_run(status) once it has let go of gx_mutex (returns status);
+ * gx_callbacks_forget drops a node map's callbacks when it is set up anew. */
+int gx_callbacks_run(int status);
+void gx_callbacks_forget(gx_nodemap *map);
 
 /* The simulated world (gx_world.c): every camera back in its power-up state. */
 void gx_world_reset(void);
