@@ -57,6 +57,7 @@ enum {
 
 #define GX_STRING_MAX 256
 #define GX_REGISTER_MAX 64
+#define GX_PORT_SIZE 4096               /* bytes of a camera's register memory (gx_port.c) */
 
 typedef struct gx_enum_entry {
     const char *name;
@@ -117,6 +118,7 @@ typedef struct gx_device {
     int grabbing;
     int readonly_opens, control_open, exclusive_open;
     gx_nodemap remote, local, stream;
+    uint8_t port[GX_PORT_SIZE];         /* register memory, zero at power-up */
 } gx_device;
 
 /* An open of a camera; GXOpenDevice hands out a pointer to one as the device handle. */

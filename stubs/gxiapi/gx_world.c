@@ -128,6 +128,7 @@ void gx_device_powerup(gx_device *dev)
         gx_nodemap_init(&dev->local, MAP_LOCAL, dev, mono_local, COUNT(mono_local));
     }
     gx_nodemap_init(&dev->stream, MAP_STREAM, dev, stream_features, COUNT(stream_features));
+    memset(dev->port, 0, sizeof dev->port);
     dev->grabbing = 0;
 }
 
