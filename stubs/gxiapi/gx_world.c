@@ -151,6 +151,7 @@ void gx_device_powerup(gx_device *dev)
     gx_set_int(&dev->local, "GevDeviceSubnetMask", dev->mask);
     gx_set_int(&dev->local, "GevDeviceGateway", dev->gateway);
     gx_nodemap_init(&dev->stream, MAP_STREAM, dev, stream_features, COUNT(stream_features));
+    memset(dev->port, 0, sizeof dev->port);
     dev->grabbing = 0;
 }
 
