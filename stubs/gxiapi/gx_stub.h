@@ -57,6 +57,7 @@ enum {
 
 #define GX_STRING_MAX 256
 #define GX_REGISTER_MAX 64
+#define GX_PORT_SIZE 4096               /* bytes of a camera's register memory (gx_port.c) */
 
 typedef struct gx_enum_entry {
     const char *name;
@@ -116,7 +117,10 @@ typedef struct gx_device {
     int offline;
     int grabbing;
     int readonly_opens, control_open, exclusive_open;
+    uint32_t ip, mask, gateway;         /* persistent configuration: the power-up address (GigE) ... */
+    char user_id[GX_STRING_MAX];        /* ... and DeviceUserID (gx_gige.c) */
     gx_nodemap remote, local, stream;
+    uint8_t port[GX_PORT_SIZE];         /* register memory, zero at power-up */
 } gx_device;
 
 /* An open of a camera; GXOpenDevice hands out a pointer to one as the device handle. */
@@ -158,10 +162,21 @@ int64_t gx_int(gx_nodemap *map, const char *name);        /* INT, BOOL or ENUM v
 void gx_set_int(gx_nodemap *map, const char *name, int64_t value);
 void gx_set_string(gx_nodemap *map, const char *name, const char *value);
 void gx_nodemap_init(gx_nodemap *map, int kind, gx_device *dev, const gx_feature *features, int count);
+/* A value as text (feature files), and a write of such text by the feature rules (or, with write
+ * 0, only the checks). The caller holds gx_mutex. */
+int gx_value_text(const gx_feature *f, char *buf, size_t size);
+int gx_set_text(gx_nodemap *map, const char *name, const char *text, int write);
+
+/* Feature callbacks (gx_callback.c): gx_hook_feature_changed queues them for the writing thread,
+ * which runs them with gx_callbacks_run(status) once it has let go of gx_mutex (returns status);
+ * gx_callbacks_forget drops a node map's callbacks when it is set up anew. */
+int gx_callbacks_run(int status);
+void gx_callbacks_forget(gx_nodemap *map);
 
 /* The simulated world (gx_world.c): every camera back in its power-up state. */
 void gx_world_reset(void);
 void gx_device_powerup(gx_device *dev);
+void gx_device_factory_config(gx_device *dev);
 void gx_ip_string(uint32_t ip, char *buf, size_t size);
 void gx_mac_string(uint64_t mac, char *buf, size_t size);
 
