@@ -31,9 +31,7 @@ namespace GrabOne
 
                 IGXDevice objDevice = objFactory.OpenDeviceBySN(listDeviceInfo[0].GetSN(), GX_ACCESS_MODE.GX_ACCESS_EXCLUSIVE);
                 IGXStream objStream = objDevice.OpenStream(0);
-                ICommandFeature objStart = objDevice.GetRemoteFeatureControl().GetCommandFeature("AcquisitionStart");
                 objStream.StartGrab();
-                objStart.Execute();
 
                 IImageData objImage = objStream.GetImage(1000);
                 IntPtr pRGB24 = objImage.ConvertToRGB24(GX_VALID_BIT_LIST.GX_BIT_0_7, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_NEIGHBOUR, false);
@@ -44,7 +42,6 @@ namespace GrabOne
                     pixel[0], pixel[1], pixel[2]);
                 objImage.Destroy();
 
-                objDevice.GetRemoteFeatureControl().GetCommandFeature("AcquisitionStop").Execute();
                 objStream.StopGrab();
                 objStream.Close();
                 objDevice.Close();

@@ -33,7 +33,7 @@ namespace GxIAPINET.Tests
             byte[] src = Words(W, H, (x, y) => Sample(x, y, 3, 12));
             byte[] raw = Plane(W, H, (x, y) => Sample(x, y, 3, 12) >> 4);
             byte[] dst = ConvertBuffer(objConvert, src, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BAYER_GB12, (int)nSize, true);
-            Assert.Equal(Expect((x, y) => Demosaic(raw, W, H, "GBRG", true, x, y), "RGBA", true, 7), dst);
+            Assert.Equal(Expect(W, H, (x, y) => Demosaic(raw, W, H, "GBRG", true, x, y), "RGBA", true, 7), dst);
 
             IntPtr pCalib = Marshal.AllocHGlobal(16);
             try
@@ -83,6 +83,112 @@ namespace GxIAPINET.Tests
                 ((IDisposable)objConvert).Dispose();
             }
         }
+
+        [Fact]
+        public void FrameGivesItsPixelsAndConversions()
+        {
+            foreach (IBaseData objFrame in Grab(Open(GigESN), "BayerRG8"))
+            {
+                int w = (int)objFrame.GetWidth(), h = (int)objFrame.GetHeight(), n = (int)objFrame.GetFrameID();
+                byte[] raw = Plane(w, h, (x, y) => Sample(x, y, n, 8));
+                Assert.Equal(raw, Read(objFrame.GetBuffer(), w * h));
+                byte[] copy = new byte[w * h];
+                objFrame.GetBuffer(copy);
+                Assert.Equal(raw, copy);
+                Assert.Equal(raw, Read(objFrame.ConvertToRaw8(GX_VALID_BIT_LIST.GX_BIT_0_7), w * h));
+                byte[] rgb24 = new byte[w * h * 3];
+                objFrame.ConvertToRGB24(GX_VALID_BIT_LIST.GX_BIT_0_7, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_NEIGHBOUR, false, rgb24);
+                Assert.Equal(Expect(w, h, (x, y) => Demosaic(raw, w, h, "RGGB", false, x, y), "BGR", false), rgb24);
+            }
+        }
+
+        [Fact]
+        public void ValidBitsChooseTheBitsKeptOfWordsAndPackedPixels()
+        {
+            IGXDevice objDevice = Open(UsbSN);
+            IGXImageFormatConvert objConvert = Factory.CreateImageFormatConvert();
+            objConvert.SetDstFormat(GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_MONO8);
+            objConvert.SetValidBits(GX_VALID_BIT_LIST.GX_BIT_4_11);
+            foreach (string strFormat in new[] { "Mono12", "Mono12Packed" })
+            {
+                foreach (IBaseData objFrame in Grab(objDevice, strFormat))
+                {
+                    int w = (int)objFrame.GetWidth(), h = (int)objFrame.GetHeight(), n = (int)objFrame.GetFrameID();
+                    byte[] high = Plane(w, h, (x, y) => Sample(x, y, n, 12) >> 4);
+                    Assert.Equal(Plane(w, h, (x, y) => Sample(x, y, n, 12)), Read(objFrame.ConvertToRaw8(GX_VALID_BIT_LIST.GX_BIT_0_7), w * h));
+                    Assert.Equal(high, Read(objFrame.ConvertToRaw8(GX_VALID_BIT_LIST.GX_BIT_4_11), w * h));
+                    Fails(GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, () => objFrame.ConvertToRaw8(GX_VALID_BIT_LIST.GX_BIT_5_12));
+
+                    // The converter takes the frame itself too.
+                    ulong nSize = objConvert.GetBufferSizeForConversion(objFrame);
+                    Assert.Equal((ulong)(w * h), nSize);
+                    IntPtr pDst = Marshal.AllocHGlobal(w * h);
+                    objConvert.Convert(objFrame, pDst, nSize, false);
+                    Assert.Equal(high, Read(pDst, w * h));
+                    Marshal.FreeHGlobal(pDst);
+                }
+            }
+        }
+
+        [Fact]
+        public void ColourFramesGiveRGB24InBGROrderAndNoRaw8()
+        {
+            IGXDevice objDevice = Open(GigESN);
+            foreach (string strFormat in new[] { "RGB8", "BGR8" })
+            {
+                foreach (IBaseData objFrame in Grab(objDevice, strFormat))
+                {
+                    int w = (int)objFrame.GetWidth(), h = (int)objFrame.GetHeight(), n = (int)objFrame.GetFrameID();
+                    byte[] bgr = Expect(w, h, (x, y) =>
+                    {
+                        int s = Sample(x, y, n, 8);
+                        return new[] { s, (s + 85) % 256, (s + 170) % 256 };
+                    }, "BGR", false);
+                    Assert.Equal(bgr, Read(objFrame.ConvertToRGB24(GX_VALID_BIT_LIST.GX_BIT_0_7, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_NEIGHBOUR, false), w * h * 3));
+                    Fails(GX_STATUS_LIST.GX_STATUS_INVALID_CALL, () => objFrame.ConvertToRaw8(GX_VALID_BIT_LIST.GX_BIT_0_7));
+                }
+            }
+        }
+
+        [Fact]
+        public void RGB24IsKeptForTheSameParametersAndRedoneForOthers()
+        {
+            foreach (IBaseData objFrame in Grab(Open(GigESN), "BayerRG12"))
+            {
+                int w = (int)objFrame.GetWidth(), h = (int)objFrame.GetHeight(), n = (int)objFrame.GetFrameID();
+                byte[] raw = Plane(w, h, (x, y) => Sample(x, y, n, 12) >> 4);
+                IntPtr pRGB24 = objFrame.ConvertToRGB24(GX_VALID_BIT_LIST.GX_BIT_4_11, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_NEIGHBOUR, false);
+                Assert.Equal(Expect(w, h, (x, y) => Demosaic(raw, w, h, "RGGB", false, x, y), "BGR", false), Read(pRGB24, w * h * 3));
+                // A mark in the result survives a second call with the same parameters.
+                byte mark = (byte)~Marshal.ReadByte(pRGB24);
+                Marshal.WriteByte(pRGB24, mark);
+                Assert.Equal(pRGB24, objFrame.ConvertToRGB24(GX_VALID_BIT_LIST.GX_BIT_4_11, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_NEIGHBOUR, false));
+                Assert.Equal(mark, Marshal.ReadByte(pRGB24));
+
+                IntPtr pFlipped = objFrame.ConvertToRGB24(GX_VALID_BIT_LIST.GX_BIT_4_11, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_NEIGHBOUR, true);
+                Assert.Equal(Expect(w, h, (x, y) => Demosaic(raw, w, h, "RGGB", false, x, y), "BGR", true), Read(pFlipped, w * h * 3));
+                IntPtr pBilinear = objFrame.ConvertToRGB24(GX_VALID_BIT_LIST.GX_BIT_4_11, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_BILINEAR, false);
+                Assert.Equal(Expect(w, h, (x, y) => Demosaic(raw, w, h, "RGGB", true, x, y), "BGR", false), Read(pBilinear, w * h * 3));
+            }
+        }
+
+        /// <summary>
+        /// Sets the pixel format (stopping an earlier grab), starts grabbing and returns one frame
+        /// by GetImage and one by DQBuf.
+        /// </summary>
+        private IBaseData[] Grab(IGXDevice objDevice, string strFormat)
+        {
+            if (m_objStream != null)
+            {
+                m_objStream.StopGrab();
+            }
+            objDevice.GetRemoteFeatureControl().GetEnumFeature("PixelFormat").SetValue(strFormat);
+            m_objStream = objDevice.OpenStream(0);
+            m_objStream.StartGrab();
+            return new IBaseData[] { m_objStream.GetImage(1000), m_objStream.DQBuf(1000) };
+        }
+
+        private IGXStream m_objStream;
 
         // ---- predictions from the stand-ins' rules ----
 
@@ -152,17 +258,17 @@ namespace GxIAPINET.Tests
         }
 
         /// <summary>
-        /// A W x H image of the channels in order ("BGR", "RGBA", ...), rows reversed on flip.
+        /// A w x h image of the channels in order ("BGR", "RGBA", ...), rows reversed on flip.
         /// </summary>
-        private static byte[] Expect(Func<int, int, int[]> rgbAt, string order, bool bFlip, byte alpha = 255)
+        private static byte[] Expect(int w, int h, Func<int, int, int[]> rgbAt, string order, bool bFlip, byte alpha = 255)
         {
-            byte[] b = new byte[W * H * order.Length];
+            byte[] b = new byte[w * h * order.Length];
             int i = 0;
-            for (int y = 0; y < H; y++)
+            for (int y = 0; y < h; y++)
             {
-                for (int x = 0; x < W; x++)
+                for (int x = 0; x < w; x++)
                 {
-                    int[] rgb = rgbAt(x, bFlip ? H - 1 - y : y);
+                    int[] rgb = rgbAt(x, bFlip ? h - 1 - y : y);
                     foreach (char ch in order)
                     {
                         b[i++] = ch == 'A' ? alpha : (byte)rgb["RGB".IndexOf(ch)];
