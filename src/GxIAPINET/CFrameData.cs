@@ -72,6 +72,7 @@ namespace GxIAPINET
             m_bIsUpdateToRaw8 = true;
             m_bIsUpdateToRGB24 = true;
             m_bIsUpdateImgProcess = true;
+            m_chunkDataFeatureCtl = null;
         }
 
         /// <summary>
