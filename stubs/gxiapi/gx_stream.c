@@ -3,7 +3,8 @@
  * and by callback, user buffers, chunk data).
  *
  * Frame rule (a test predicts every byte from it):
- * - Frame IDs rise by 1 for every frame a camera sends, starting at 1 after power-up (GXInitLib).
+ * - Frame IDs rise by 1 for every frame a camera sends, starting at 1 when the library starts
+ *   (GXInitLib).
  * - For frame ID n, sample(x, y, n) = (67*x + 131*y + 29*n) mod 2^d, with d = 12 for Mono12,
  *   BayerRG12 and Mono12Packed, else 8. Pixels run left to right, rows top to bottom.
  * - Mono8, BayerRG8: one byte per pixel. Mono12, BayerRG12: one little-endian 16-bit word per
@@ -18,7 +19,8 @@
  *   first frame is sent one frame time after GXStartGrab, each next one a frame time after the
  *   one before. A frame is sent only into a free buffer: while none is free the camera waits
  *   and sends as soon as one is, so no frame is lost (FlushQueue and StopGrab discard waiting
- *   ones). An offline camera sends nothing until it is back online.
+ *   ones). An offline camera sends nothing until it is back online; a camera reset ends the
+ *   grab.
  * - Timestamp: the camera clock (CLOCK_MONOTONIC, in ns, the clock TimestampLatch reads) when the
  *   frame is sent; consecutive frames lie at least a frame time apart.
  * - Each frame sent queues one event (gx_event.c).
@@ -294,7 +296,7 @@ static void *grab_thread(void *arg)
     pthread_mutex_lock(&gx_mutex);
     unsigned gen = s->gen;
     int64_t next = now_ns() + frame_ns(dev);
-    while (s->run && s->gen == gen) {
+    while (s->run && s->gen == gen && dev->grabbing) {
         int64_t t = now_ns();
         gx_slot *slot = dev->offline ? NULL : oldest(s, SLOT_FREE);
         if (!slot || t < next) {
@@ -359,6 +361,10 @@ GX_API int GXStartGrab(void *handle)
         return gx_fail(GX_STATUS_INVALID_CALL, "Device %s is already grabbing", dev->sn);
     if (s->in_callback)
         return gx_fail(GX_STATUS_INVALID_CALL, "The capture callback of the last grab has not returned");
+    if (s->thread_live)                 /* the thread of a grab a camera reset ended */
+        stop_grab(dev);
+    if (dev->grabbing)
+        return gx_fail(GX_STATUS_INVALID_CALL, "Device %s is already grabbing", dev->sn);
     uint64_t payload = payload_of(dev, &s->width, &s->height, &s->format);
     for (int i = 0; i < s->nuser; i++)
         if (s->user[i].size < payload)
@@ -374,6 +380,7 @@ GX_API int GXStartGrab(void *handle)
         }
     }
     s->payload = (uint32_t)payload;
+    announce(dev);
     s->nslots = s->nuser + s->buffer_number;
     for (int i = 0; i < s->nslots; i++) {
         gx_slot *slot = &s->slots[i];
