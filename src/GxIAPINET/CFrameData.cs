@@ -405,8 +405,8 @@ namespace GxIAPINET
 
         /// <summary>
         /// Writes width*height*3 bytes into m_pConvertRGB24. RGB8 and YUV frames are converted to
-        /// BGR8 order, BGR8 frames are copied as they are, and Bayer frames are demosaiced using
-        /// their colour filter layout.
+        /// BGR8 order, BGR8 frames are copied as they are (flipped ones go through the converter),
+        /// and Bayer frames are demosaiced using their colour filter layout.
         /// </summary>
         private void __ConvertToRGB24(GX_VALID_BIT_LIST emValidBits, GX_BAYER_CONVERT_TYPE_LIST emConvertType, bool bFlip)
         {
@@ -423,7 +423,7 @@ namespace GxIAPINET
                 m_pConvertRGB24 = Marshal.AllocHGlobal(nOutSize);
             }
 
-            if (ImageHelper.GEV_IS_RGB8((UInt32)m_pFrameData.nPixelFormat) || ImageHelper.GEV_IS_YUV((UInt32)m_pFrameData.nPixelFormat))//RGB8
+            if (ImageHelper.GEV_IS_RGB8((UInt32)m_pFrameData.nPixelFormat) || ImageHelper.GEV_IS_YUV((UInt32)m_pFrameData.nPixelFormat) || (ImageHelper.GEV_IS_BGR8((UInt32)m_pFrameData.nPixelFormat) && bFlip))//RGB8
             {
                 
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSetOutputPixelFormat(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8), "DxImageFormatConvertSetOutputPixelFormat");

@@ -139,12 +139,15 @@ namespace GxIAPINET.Tests
                 foreach (IBaseData objFrame in Grab(objDevice, strFormat))
                 {
                     int w = (int)objFrame.GetWidth(), h = (int)objFrame.GetHeight(), n = (int)objFrame.GetFrameID();
-                    byte[] bgr = Expect(w, h, (x, y) =>
+                    foreach (bool bFlip in new[] { false, true })
                     {
-                        int s = Sample(x, y, n, 8);
-                        return new[] { s, (s + 85) % 256, (s + 170) % 256 };
-                    }, "BGR", false);
-                    Assert.Equal(bgr, Read(objFrame.ConvertToRGB24(GX_VALID_BIT_LIST.GX_BIT_0_7, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_NEIGHBOUR, false), w * h * 3));
+                        byte[] bgr = Expect(w, h, (x, y) =>
+                        {
+                            int s = Sample(x, y, n, 8);
+                            return new[] { s, (s + 85) % 256, (s + 170) % 256 };
+                        }, "BGR", bFlip);
+                        Assert.Equal(bgr, Read(objFrame.ConvertToRGB24(GX_VALID_BIT_LIST.GX_BIT_0_7, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_NEIGHBOUR, bFlip), w * h * 3));
+                    }
                     Fails(GX_STATUS_LIST.GX_STATUS_INVALID_CALL, () => objFrame.ConvertToRaw8(GX_VALID_BIT_LIST.GX_BIT_0_7));
                 }
             }
