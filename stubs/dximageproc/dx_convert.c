@@ -234,7 +234,7 @@ DX_API int DxImageFormatConvert(void *handle, const void *input, int32_t input_s
     uint8_t *plane = tmp, *rgb = NULL;
     if (in_colour) {
         rgb = tmp;
-        write_out(NULL, input, rgb, fi->layout, width, height, 0, 0);   /* to R,G,B: same swap */
+        write_out(NULL, input, rgb, fi->layout, width, height, 0, 0);   /* B,G,R swaps to R,G,B */
     } else {
         reduce(input, fi, plane, count, c->valid_bits);
         if (fi->cfa != CF_NONE && out_colour) {
