@@ -102,7 +102,7 @@ static uint32_t mirror(int64_t v, uint32_t n)
 }
 
 /* Bayer plane to R,G,B triplets; the caller has checked w, h >= 2. */
-static void demosaic(const uint8_t *raw, uint8_t *rgb, uint32_t w, uint32_t h, int cfa, int type)
+void dx_demosaic(const uint8_t *raw, uint8_t *rgb, uint32_t w, uint32_t h, int cfa, int type)
 {
     for (uint32_t y = 0; y < h; y++) {
         for (uint32_t x = 0; x < w; x++) {
@@ -239,7 +239,7 @@ DX_API int DxImageFormatConvert(void *handle, const void *input, int32_t input_s
         reduce(input, fi, plane, count, c->valid_bits);
         if (fi->cfa != CF_NONE && out_colour) {
             rgb = tmp + count;
-            demosaic(plane, rgb, width, height, fi->cfa, c->interpolation);
+            dx_demosaic(plane, rgb, width, height, fi->cfa, c->interpolation);
         }
     }
     write_out(plane, rgb, output, fo->layout, width, height, flip, c->alpha);
@@ -272,7 +272,7 @@ DX_API int DxRaw8toRGB24(const void *input, void *output, uint32_t width, uint32
         rgb = malloc((size_t)width * height * 3);
         if (!rgb)
             return DX_NOT_ENOUGH_SYSTEM_MEMORY;
-        demosaic(input, rgb, width, height, cfa, type);
+        dx_demosaic(input, rgb, width, height, cfa, type);
     }
     write_out(input, rgb, output, L_BGR, width, height, flip, 0);
     free(rgb);

@@ -33,15 +33,12 @@
  *   Denoise: the rounded mean ((sum + 4) / 9) of the 3x3 window, coordinates clamped.
  * DxMono8ImgProcess: defect correction (if set), then the table (if pProLut is set; nLutLength
  *   must be 256), then sharpen (if set). bAccelerate changes nothing.
- * DxRaw8ImgProcess (Bayer, even width and height, emLayOut naming the colour at (0,0),(1,0),
- *   (0,1),(1,1): RG = R G G B, GB = G B R G, GR = G R B G, BG = B G G R; NONE is refused with
- *   DX_STATUS_NOT_SUPPORTED): defect correction, demosaic, colour correction with parrCC (if set;
- *   nCCBufLength must be 18), table, denoise, sharpen (each per channel, if set), then the output
- *   is written as B,G,R bytes per pixel, rows in reverse order when bFlip is set.
- *   Demosaic, neighbour (cvType 0): every pixel of a 2x2 cell (x and y even at its corner) takes
- *     the cell's R, its B, and the rounded mean of its two G. Bilinear (cvType 1): a pixel keeps
- *     its own colour; each other colour is the rounded mean of the pixels of that colour in its
- *     3x3 window that lie inside the image.
+ * DxRaw8ImgProcess (Bayer, width and height at least 2, emLayOut the colour filter; NONE is
+ *   refused with DX_STATUS_NOT_SUPPORTED): defect correction, demosaic by cvType (the converter's,
+ *   rule at the top of dx_convert.c), colour correction with parrCC (if set; nCCBufLength must
+ *   be 18), table, denoise, sharpen (each per channel, if set), then the output is written as
+ *   B,G,R bytes per pixel, rows in reverse order when bFlip is set. With every step off it equals
+ *   the converter's Bayer to BGR8 output.
  * DxStaticDefectCorrection: the position buffer is an array of uint32, each a pixel index on the
  *   full sensor, y * nImgWidthMax + x; the image covers sensor columns nImgOffsetX.. and rows
  *   nImgOffsetY..; positions outside it are skipped. The buffer size is in bytes, a non-zero
@@ -373,43 +370,9 @@ DX_API int DxMono8ImgProcess(const uint8_t *in, uint8_t *out, uint32_t w, uint32
     return DX_OK;
 }
 
-/* Colour (0 R, 1 G, 2 B) at (x, y) of a Bayer layout. */
-static int bayer_color(int layout, int x, int y)
-{
-    static const int cell[4][4] = {
-        { 0, 1, 1, 2 }, /* RG */
-        { 1, 2, 0, 1 }, /* GB */
-        { 1, 0, 2, 1 }, /* GR */
-        { 2, 1, 1, 0 }, /* BG */
-    };
-    return cell[layout - 1][(x & 1) + 2 * (y & 1)];
-}
-
-/* raw (w x h) to logical R, G, B bytes. */
-static void demosaic(const uint8_t *raw, uint8_t *rgb, int w, int h, int layout, int bilinear)
-{
-    for (int y = 0; y < h; y++)
-        for (int x = 0; x < w; x++) {
-            int sum[3] = { 0 }, cnt[3] = { 0 };
-            int x0 = bilinear ? x - 1 : (x & ~1), x1 = bilinear ? x + 1 : (x | 1);
-            int y0 = bilinear ? y - 1 : (y & ~1), y1 = bilinear ? y + 1 : (y | 1);
-            for (int j = y0; j <= y1; j++)
-                for (int i = x0; i <= x1; i++)
-                    if (i >= 0 && j >= 0 && i < w && j < h) {
-                        int c = bayer_color(layout, i, j);
-                        sum[c] += raw[(size_t)j * w + i];
-                        cnt[c]++;
-                    }
-            int own = bayer_color(layout, x, y);
-            uint8_t *q = rgb + 3 * ((size_t)y * w + x);
-            for (int c = 0; c < 3; c++)
-                q[c] = (uint8_t)(bilinear && c == own ? raw[(size_t)y * w + x] : (sum[c] + cnt[c] / 2) / cnt[c]);
-        }
-}
-
 DX_API int DxRaw8ImgProcess(const uint8_t *in, uint8_t *out, uint32_t w, uint32_t h, const color_img_process *p)
 {
-    if (!in || !out || !p || w < 2 || h < 2 || (w & 1) || (h & 1) || !lut_ok(p->pProLut, p->nLutLength)
+    if (!in || !out || !p || w < 2 || h < 2 || !lut_ok(p->pProLut, p->nLutLength)
         || (p->parrCC && p->nCCBufLength != CC_LEN))
         return DX_PARAMETER_INVALID;
     if (p->emLayOut < CF_BAYERRG || p->emLayOut > CF_BAYERBG)
@@ -427,7 +390,7 @@ DX_API int DxRaw8ImgProcess(const uint8_t *in, uint8_t *out, uint32_t w, uint32_
     memcpy(raw, in, n);
     if (p->bDefectivePixelCorrect)
         defect_correct((plane){ (uint8_t *)in, (int)w, (int)h, 1, (int)w }, (plane){ raw, (int)w, (int)h, 1, (int)w }, 2);
-    demosaic(raw, rgb, (int)w, (int)h, p->emLayOut, p->cvType == CVT_BILINEAR);
+    dx_demosaic(raw, rgb, w, h, p->emLayOut, p->cvType);
     for (size_t i = 0; i < n; i++) {
         if (p->parrCC)
             apply_cc(p->parrCC, rgb + 3 * i);

@@ -63,4 +63,8 @@ typedef struct dx_convert {
 /* The handle as a dx_convert, or NULL when it is not one. */
 dx_convert *dx_convert_from(void *handle);
 
+/* Bayer plane (colour filter CF_*, w, h >= 2) to R,G,B triplets by interpolation CVT_*; the rule
+ * is at the top of dx_convert.c. */
+void dx_demosaic(const uint8_t *raw, uint8_t *rgb, uint32_t w, uint32_t h, int cfa, int type);
+
 #endif
