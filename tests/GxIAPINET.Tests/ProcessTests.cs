@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using GxIAPINET;
 using Xunit;
@@ -72,6 +73,95 @@ namespace GxIAPINET.Tests
             stInfo.nHeight = nHeight;
             stInfo.emSrcFormat = emFormat;
             return stInfo;
+        }
+
+        /// <summary>
+        /// Sets the pixel format (stopping an earlier grab), starts grabbing and returns one frame
+        /// by GetImage and one by DQBuf.
+        /// </summary>
+        private IBaseData[] Grab(IGXDevice objDevice, string strFormat)
+        {
+            if (m_objStream != null)
+            {
+                m_objStream.StopGrab();
+            }
+            objDevice.GetRemoteFeatureControl().GetEnumFeature("PixelFormat").SetValue(strFormat);
+            m_objStream = objDevice.OpenStream(0);
+            m_objStream.StartGrab();
+            return new IBaseData[] { m_objStream.GetImage(1000), m_objStream.DQBuf(1000) };
+        }
+
+        private IGXStream m_objStream;
+
+        private static byte[] Map(byte[] arrLut, byte[] data)
+        {
+            return Array.ConvertAll(data, b => arrLut[b]);
+        }
+
+        [Fact]
+        public void FramesAreProcessedByImageProcessAndImageImprovment()
+        {
+            // Colour correction off and lightness 0: the result is the frame's bilinear BGR
+            // conversion (one channel of it for mono) through the contrast and gamma table,
+            // flipped for colour (IFrameData's mono processing has no flip step).
+            IGXDevice objColour = Open(GigESN);
+            IGXDevice objMono = Factory.OpenDeviceBySN(UsbSN, GX_ACCESS_MODE.GX_ACCESS_EXCLUSIVE);
+            IImageProcessConfig objCfg = objColour.CreateImageProcessConfig();
+            IGXImageProcess objProcess = Factory.CreateImageProcess();
+            objCfg.EnableColorCorrection(false);
+            objCfg.SetGammaParam(2.0);
+            objCfg.SetContrastParam(30);
+            objCfg.SetConvertType(GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_BILINEAR);
+            byte[] arrLut = ExpectedLut(30, 2.0, 0);
+            foreach (string strFormat in new[] { "BayerRG8", "BayerRG12", "RGB8", "BGR8", "Mono8", "Mono12", "Mono12Packed" })
+            {
+                GX_VALID_BIT_LIST emBits = strFormat.Contains("12") ? GX_VALID_BIT_LIST.GX_BIT_4_11 : GX_VALID_BIT_LIST.GX_BIT_0_7;
+                objCfg.SetValidBit(emBits);
+                bool bFlip = !strFormat.StartsWith("Mono");
+                objCfg.EnableConvertFlip(bFlip);
+                foreach (IBaseData objFrame in Grab(strFormat.StartsWith("Mono") ? objMono : objColour, strFormat))
+                {
+                    int nSize = (int)(objFrame.GetWidth() * objFrame.GetHeight()) * 3;
+                    byte[] arrExpected = Map(arrLut, Read(objFrame.ConvertToRGB24(emBits, GX_BAYER_CONVERT_TYPE_LIST.GX_RAW2RGB_BILINEAR, bFlip), nSize));
+                    if (strFormat.StartsWith("Mono"))
+                    {
+                        nSize /= 3;
+                        arrExpected = arrExpected.Where((b, i) => i % 3 == 0).ToArray();
+                    }
+                    Assert.Equal(arrExpected, Read(objFrame.ImageProcess(objCfg), nSize));
+                    IntPtr pOut = Native(null, nSize);
+                    objProcess.ImageImprovment(objFrame, pOut, objCfg);
+                    Assert.Equal(arrExpected, Read(pOut, nSize));
+                }
+            }
+        }
+
+        [Fact]
+        public void ImageProcessKeepsItsResultUntilATableSettingChanges()
+        {
+            IGXDevice objDevice = Open(UsbSN);
+            IImageProcessConfig objCfg = objDevice.CreateImageProcessConfig();
+            foreach (IBaseData objFrame in Grab(objDevice, "Mono8"))
+            {
+                int nSize = (int)(objFrame.GetWidth() * objFrame.GetHeight());
+                byte[] arrRaw = Read(objFrame.GetBuffer(), nSize);
+                IntPtr pResult = objFrame.ImageProcess(objCfg);
+                Assert.Equal(arrRaw, Read(pResult, nSize));
+
+                // A mark in the result survives a repeat with the same settings.
+                byte mark = (byte)~Marshal.ReadByte(pResult);
+                Marshal.WriteByte(pResult, mark);
+                Assert.Equal(pResult, objFrame.ImageProcess(objCfg));
+                Assert.Equal(mark, Marshal.ReadByte(pResult));
+
+                objCfg.SetGammaParam(2.0);
+                Assert.Equal(Map(ExpectedLut(0, 2.0, 0), arrRaw), Read(objFrame.ImageProcess(objCfg), nSize));
+                objCfg.SetContrastParam(-40);
+                Assert.Equal(Map(ExpectedLut(-40, 2.0, 0), arrRaw), Read(objFrame.ImageProcess(objCfg), nSize));
+                objCfg.Reset();
+
+                Fails(GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, () => objFrame.ImageProcess(null));
+            }
         }
 
         [Fact]
@@ -159,6 +249,28 @@ namespace GxIAPINET.Tests
             {
                 Assert.Equal(arrPixel[i % 3], arrResult[i]);
             }
+
+            // RGB8 (200, 100, 50) with the camera's matrix (40/32 on the diagonal, -4/32 off it)
+            // gives B,G,R 25, 94, 231; saturation 0 on Bayer input gives grey.
+            objCfg.Reset();
+            byte[] arrRGB = new byte[2 * 2 * 3];
+            for (int i = 0; i < arrRGB.Length; i++)
+            {
+                arrRGB[i] = new byte[] { 200, 100, 50 }[i % 3];
+            }
+            stInfo = Info(Native(arrRGB), 2, 2, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_RGB8);
+            objProcess.ImageImprovment(ref stInfo, pOut, objCfg);
+            arrResult = Read(pOut, arrRGB.Length);
+            for (int i = 0; i < arrResult.Length; i++)
+            {
+                Assert.Equal(new byte[] { 25, 94, 231 }[i % 3], arrResult[i]);
+            }
+            objCfg.SetSaturationParam(0);
+            stInfo = Info(Native(arrBayer), 4, 4, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BAYER_RG8);
+            objProcess.ImageImprovment(ref stInfo, pOut, objCfg);
+            arrResult = Read(pOut, 4 * 4 * 3);
+            Assert.All(arrResult, b => Assert.Equal(arrResult[0], b));
+            Assert.NotEqual(100, arrResult[0]);
 
             // Static defect: a ramp with a hot pixel at image (3, 2), sensor (5, 3) of a 16-wide
             // sensor; same-colour Bayer neighbours lie two pixels away.
