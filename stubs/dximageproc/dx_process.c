@@ -32,7 +32,7 @@
  *     direct neighbours (coordinates clamped to the image edge).
  *   Denoise: the rounded mean ((sum + 4) / 9) of the 3x3 window, coordinates clamped.
  * DxMono8ImgProcess: defect correction (if set), then the table (if pProLut is set; nLutLength
- *   must be 256), then sharpen (if set). bAccelerate changes nothing.
+ *   must be 256), then sharpen (if set). bAccelerate changes nothing here or below.
  * DxRaw8ImgProcess (Bayer, width and height at least 2, emLayOut the colour filter; NONE is
  *   refused with DX_STATUS_NOT_SUPPORTED): defect correction, demosaic by cvType (the converter's,
  *   rule at the top of dx_convert.c), colour correction with parrCC (if set; nCCBufLength must
@@ -45,7 +45,7 @@
  *   multiple of 4. Pixels are one byte for 8 actual bits, else one little-endian uint16. The
  *   output is the input with every listed pixel replaced by the rounded mean of its same-colour
  *   neighbours (distance 1 for NONE, 2 for a Bayer filter; left, right, up, down, inside the image)
- *   read from the input.
+ *   read from the input (in place, when both buffers are one, earlier replacements are read).
  */
 #include <math.h>
 #include <stdio.h>
