@@ -719,6 +719,7 @@ namespace GxIAPINET
             m_imageProcessConfig.SetSharpenParam(objCfg.GetSharpenParam());
             m_imageProcessConfig.SetValidBit(objCfg.GetValidBit());
             m_imageProcessConfig.EnableDefectivePixelCorrect(objCfg.IsDefectivePixelCorrect());
+            m_imageProcessConfig.EnableConvertFlip(objCfg.IsConvertFlip());
             m_imageProcessConfig.EnableSharpen(objCfg.IsSharpen());
         }
 
@@ -737,10 +738,10 @@ namespace GxIAPINET
                 m_imageProcessConfig = objCfg.Clone();
                 return bIsParaSame;
             }
-            // Gray frames compare every setting, including colour-only ones. Other frames compare
-            // only the contrast, gamma, lightness, sharpening, valid-bit and defective-pixel
-            // settings.
-            if (ImageHelper.GEV_IS_GRAY((UInt32)m_pFrameData.nPixelFormat))
+            // Colour frames compare every setting. Gray frames compare only the contrast, gamma,
+            // lightness, sharpening, valid-bit, defective-pixel and flip settings that mono
+            // processing uses.
+            if (!ImageHelper.GEV_IS_GRAY((UInt32)m_pFrameData.nPixelFormat))
             {
                 bIsParaSame = m_imageProcessConfig.GetContrastParam() == objCfg.GetContrastParam() &&
                           m_imageProcessConfig.GetConvertType() == objCfg.GetConvertType() &&
@@ -763,6 +764,7 @@ namespace GxIAPINET
                           m_imageProcessConfig.GetSharpenParam() == objCfg.GetSharpenParam() &&
                           m_imageProcessConfig.GetValidBit() == objCfg.GetValidBit() &&
                           m_imageProcessConfig.IsDefectivePixelCorrect() == objCfg.IsDefectivePixelCorrect() &&
+                          m_imageProcessConfig.IsConvertFlip() == objCfg.IsConvertFlip() &&
                           m_imageProcessConfig.IsSharpen() == objCfg.IsSharpen();
             }
             return bIsParaSame;

@@ -165,6 +165,26 @@ namespace GxIAPINET.Tests
         }
 
         [Fact]
+        public void ColourSettingsRefreshTheResultOfAColourFrame()
+        {
+            IGXDevice objDevice = Open(GigESN);
+            IImageProcessConfig objCfg = objDevice.CreateImageProcessConfig();
+            foreach (IBaseData objFrame in Grab(objDevice, "BayerRG8"))
+            {
+                int nSize = (int)(objFrame.GetWidth() * objFrame.GetHeight() * 3);
+                byte[] arrColour = Read(objFrame.ImageProcess(objCfg), nSize);
+                objCfg.SetSaturationParam(0);
+                byte[] arrGrey = Read(objFrame.ImageProcess(objCfg), nSize);
+                Assert.NotEqual(arrColour, arrGrey);
+                for (int i = 0; i < nSize; i += 3)
+                {
+                    Assert.True(arrGrey[i] == arrGrey[i + 1] && arrGrey[i + 1] == arrGrey[i + 2]);
+                }
+                objCfg.Reset();
+            }
+        }
+
+        [Fact]
         public void SpecialFunctionCalculatesAndReadsLuts()
         {
             IGXImageSpecialFunction objFunction = Factory.CreateImageSpecialFunction();
