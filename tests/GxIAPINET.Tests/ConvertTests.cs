@@ -175,24 +175,6 @@ namespace GxIAPINET.Tests
             }
         }
 
-        /// <summary>
-        /// Sets the pixel format (stopping an earlier grab), starts grabbing and returns one frame
-        /// by GetImage and one by DQBuf.
-        /// </summary>
-        private IBaseData[] Grab(IGXDevice objDevice, string strFormat)
-        {
-            if (m_objStream != null)
-            {
-                m_objStream.StopGrab();
-            }
-            objDevice.GetRemoteFeatureControl().GetEnumFeature("PixelFormat").SetValue(strFormat);
-            m_objStream = objDevice.OpenStream(0);
-            m_objStream.StartGrab();
-            return new IBaseData[] { m_objStream.GetImage(1000), m_objStream.DQBuf(1000) };
-        }
-
-        private IGXStream m_objStream;
-
         // ---- predictions from the stand-ins' rules ----
 
         /// <summary>
@@ -278,13 +260,6 @@ namespace GxIAPINET.Tests
                     }
                 }
             }
-            return b;
-        }
-
-        private static byte[] Read(IntPtr p, int nSize)
-        {
-            byte[] b = new byte[nSize];
-            Marshal.Copy(p, b, 0, nSize);
             return b;
         }
 

@@ -38,12 +38,6 @@ namespace GxIAPINET.Tests
             return p;
         }
 
-        private static byte[] Read(IntPtr p, int size)
-        {
-            byte[] data = new byte[size];
-            Marshal.Copy(p, data, 0, size);
-            return data;
-        }
 
         private static byte Clamp8(double v)
         {
@@ -74,24 +68,6 @@ namespace GxIAPINET.Tests
             stInfo.emSrcFormat = emFormat;
             return stInfo;
         }
-
-        /// <summary>
-        /// Sets the pixel format (stopping an earlier grab), starts grabbing and returns one frame
-        /// by GetImage and one by DQBuf.
-        /// </summary>
-        private IBaseData[] Grab(IGXDevice objDevice, string strFormat)
-        {
-            if (m_objStream != null)
-            {
-                m_objStream.StopGrab();
-            }
-            objDevice.GetRemoteFeatureControl().GetEnumFeature("PixelFormat").SetValue(strFormat);
-            m_objStream = objDevice.OpenStream(0);
-            m_objStream.StartGrab();
-            return new IBaseData[] { m_objStream.GetImage(1000), m_objStream.DQBuf(1000) };
-        }
-
-        private IGXStream m_objStream;
 
         private static byte[] Map(byte[] arrLut, byte[] data)
         {

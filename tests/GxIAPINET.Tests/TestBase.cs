@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using GxIAPINET;
 using Xunit;
 
@@ -36,6 +37,31 @@ namespace GxIAPINET.Tests
         {
             Factory.UpdateDeviceList(200, new List<IGXDeviceInfo>());
             return Factory.OpenDeviceBySN(strSN, emAccessMode);
+        }
+
+        /// <summary>
+        /// Sets the pixel format (stopping an earlier grab), starts grabbing and returns one frame
+        /// by GetImage and one by DQBuf.
+        /// </summary>
+        protected IBaseData[] Grab(IGXDevice objDevice, string strFormat)
+        {
+            if (m_objStream != null)
+            {
+                m_objStream.StopGrab();
+            }
+            objDevice.GetRemoteFeatureControl().GetEnumFeature("PixelFormat").SetValue(strFormat);
+            m_objStream = objDevice.OpenStream(0);
+            m_objStream.StartGrab();
+            return new IBaseData[] { m_objStream.GetImage(1000), m_objStream.DQBuf(1000) };
+        }
+
+        private IGXStream m_objStream;
+
+        protected static byte[] Read(IntPtr p, int nSize)
+        {
+            byte[] data = new byte[nSize];
+            Marshal.Copy(p, data, 0, nSize);
+            return data;
         }
 
         protected static CGalaxyException Fails(GX_STATUS_LIST emStatus, Action action)
