@@ -70,6 +70,26 @@ namespace GxIAPINET.Tests
             Assert.Equal((long)objFrame.GetTimeStamp(), objChunk.GetIntFeature("ChunkTimestamp").GetValue());
         }
 
+        /// <summary>
+        /// Runs a check on the callback thread and records "ok" or its failure for the test thread.
+        /// </summary>
+        private static void Record(List<string> listResults, Action check)
+        {
+            string strResult = "ok";
+            try
+            {
+                check();
+            }
+            catch (Exception ex)
+            {
+                strResult = ex.Message;
+            }
+            lock (listResults)
+            {
+                listResults.Add(strResult);
+            }
+        }
+
         internal static void WaitFor(Func<bool> condition)
         {
             Assert.True(SpinWait.SpinUntil(condition, 3000));
@@ -139,23 +159,12 @@ namespace GxIAPINET.Tests
             int nTestThread = Environment.CurrentManagedThreadId;
             List<string> listResults = new List<string>();
             objStream.RegisterCaptureCallback(objParam, (objUser, objFrame) =>
-            {
-                string strResult = "ok";
-                try
+                Record(listResults, () =>
                 {
                     Assert.Same(objParam, objUser);
                     Assert.NotEqual(Environment.CurrentManagedThreadId, nTestThread);
                     AssertFrame(objFrame, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BAYER_RG12, (ulong)listResults.Count + 1);
-                }
-                catch (Exception ex)
-                {
-                    strResult = ex.Message;
-                }
-                lock (listResults)
-                {
-                    listResults.Add(strResult);
-                }
-            });
+                }));
             objStream.StartGrab();
             WaitFor(() => { lock (listResults) { return listResults.Count >= 3; } });
             objStream.UnregisterCaptureCallback();
@@ -219,21 +228,7 @@ namespace GxIAPINET.Tests
 
             List<string> listResults = new List<string>();
             objStream.RegisterCaptureCallback(null, (objUser, objCallbackFrame) =>
-            {
-                string strResult = "ok";
-                try
-                {
-                    AssertChunk(objCallbackFrame);
-                }
-                catch (Exception ex)
-                {
-                    strResult = ex.Message;
-                }
-                lock (listResults)
-                {
-                    listResults.Add(strResult);
-                }
-            });
+                Record(listResults, () => AssertChunk(objCallbackFrame)));
             objStream.StartGrab();
             WaitFor(() => { lock (listResults) { return listResults.Count >= 3; } });
             objStream.StopGrab();
