@@ -181,7 +181,7 @@ namespace GxIAPINET
             nint pUser = GCHandle.ToIntPtr(gch);
 
             //移动到CGXFeatureControl函数
-            GXFeatureCallBackByString featureCallBackByString = new GXFeatureCallBackByString(__FeatureCallback);
+            GXFeatureCallBackByString featureCallBackByString = new GXFeatureCallBackByString((strName, pUserParam) => __FeatureCallback(strName, objUserParam, delFeatureNotify));
             nint pCallbackParam = IntPtr.Zero;
             int status = GxIAPI.GXRegisterFeatureCallbackByString(m_pHandle, pUser, featureCallBackByString, strFeatureName, ref pCallbackParam);
 
@@ -193,12 +193,9 @@ namespace GxIAPINET
 
             //保持回调委托存活，防止被垃圾回收
             m_listFeatureCallBackByString.Add(featureCallBackByString);
-            // A single name, user parameter and callback are stored, so each registration replaces
-            // the ones before it. __FeatureCallback and UnregisterFeatureCallback both use the
-            // most recent values.
-            m_featureName = strFeatureName;
-            m_objUserParam = objUserParam;
-            m_featureCallBack = delFeatureNotify;
+            // Each registration's wrapper carries its own user parameter and delegate; its feature
+            // name is kept by handle for UnregisterFeatureCallback.
+            m_dicFeatureName[pCallbackParam] = strFeatureName;
             return new CGX_FEATURE_CALLBACK_HANDLE(pCallbackParam);
         }
         //注销属性回调函数
@@ -211,9 +208,8 @@ namespace GxIAPINET
             __CheckHandle();
             CGX_FEATURE_CALLBACK_HANDLE handlePtr = (CGX_FEATURE_CALLBACK_HANDLE)hCallback;
 
-            // Uses the feature name from the most recent registration, whichever feature hCallback
-            // was made for.
-            ErrorHelper.CheckGxErrorCode(GxIAPI.GXUnregisterFeatureCallbackByString(m_pHandle, m_featureName, handlePtr.GetHandle()));
+            // Uses the feature name that hCallback was registered for.
+            ErrorHelper.CheckGxErrorCode(GxIAPI.GXUnregisterFeatureCallbackByString(m_pHandle, m_dicFeatureName.GetValueOrDefault(handlePtr.GetHandle()), handlePtr.GetHandle()));
         }
         //读端口命令，从设备指定地址读取 buffer 类型数据
         public override void ReadPort(ulong uiAddress, byte[] buffer, uint piSize)
@@ -340,14 +336,14 @@ namespace GxIAPINET
             ErrorHelper.CheckGxErrorCode(GxIAPI.GXFeatureLoadW(m_pHandle, strWFilePath, false));
         }
         /// <summary>
-        /// Called from native code. It forwards the name and the stored user parameter to the
-        /// caller's delegate, and does nothing if none is set.
+        /// Called from native code through a registration's wrapper. It forwards the name and that
+        /// registration's user parameter to its delegate, and does nothing if none is set.
         /// </summary>
-        private void __FeatureCallback(string strFeatureName, nint pUserParam)
+        private void __FeatureCallback(string strFeatureName, object objUserParam, FeatureDelegate featureCallBack)
         {
-            if (m_featureCallBack != null)
+            if (featureCallBack != null)
             {
-                m_featureCallBack(m_objUserParam, strFeatureName);
+                featureCallBack(objUserParam, strFeatureName);
             }
         }
         private void __CheckHandle()
@@ -377,9 +373,7 @@ namespace GxIAPINET
         }
     
         protected nint m_pHandle = IntPtr.Zero;
-        private string m_featureName;
-        private object m_objUserParam;
-        private FeatureDelegate m_featureCallBack;
+        private Dictionary<nint, string> m_dicFeatureName = new Dictionary<nint, string>();
         private List<GXFeatureCallBackByString> m_listFeatureCallBackByString = new List<GXFeatureCallBackByString>();
     }
 }

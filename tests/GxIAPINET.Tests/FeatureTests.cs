@@ -121,14 +121,17 @@ namespace GxIAPINET.Tests
         {
             IGXFeatureControl remote = Open(GigESN).GetRemoteFeatureControl();
             List<string> listCalls = new List<string>();
-            GX_FEATURE_CALLBACK_HANDLE hCallback = remote.RegisterFeatureCallback("Width", "param", (objUser, strName) => listCalls.Add(objUser + ":" + strName));
+            GX_FEATURE_CALLBACK_HANDLE hWidth = remote.RegisterFeatureCallback("Width", "w-param", (objUser, strName) => listCalls.Add("W " + objUser + ":" + strName));
+            remote.RegisterFeatureCallback("Gain", "g-param", (objUser, strName) => listCalls.Add("G " + objUser + ":" + strName));
             remote.GetIntFeature("Height").SetValue(100);
             remote.GetIntFeature("Width").SetValue(128);
-            Assert.Equal(new[] { "param:Width" }, listCalls);
+            remote.GetFloatFeature("Gain").SetValue(2);
+            Assert.Equal(new[] { "W w-param:Width", "G g-param:Gain" }, listCalls);
 
-            remote.UnregisterFeatureCallback(hCallback);
+            remote.UnregisterFeatureCallback(hWidth);
             remote.GetIntFeature("Width").SetValue(256);
-            Assert.Single(listCalls);
+            remote.GetFloatFeature("Gain").SetValue(3);
+            Assert.Equal(new[] { "W w-param:Width", "G g-param:Gain", "G g-param:Gain" }, listCalls);
         }
 
         [Fact]
