@@ -911,7 +911,8 @@ namespace GxIAPINET
 
         /// <summary>
         /// A handle of 0 means the frame carries no chunk data, and this throws NOT_IMPLEMENTED.
-        /// Otherwise one feature control is created on first use and returned on every later call.
+        /// Otherwise one feature control is created on first use for this frame and returned on every
+        /// later call for this frame.
         /// </summary>
         public override IGXFeatureControl GetChunkDataFeatureControl()
         {

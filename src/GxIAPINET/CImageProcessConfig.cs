@@ -32,9 +32,9 @@ namespace GxIAPINET
         private const byte CC_PARAM_LENGTH = 3 * 3 * 2;
 
         /// <summary>
-        /// Builds an identity colour transform, then fills the gamma and contrast tables before the
-        /// colour-correction parameters and the combined table, because the combined table is built
-        /// from the other two.
+        /// Builds an identity colour transform, then fills the gamma and contrast tables, the
+        /// colour-correction parameters and the combined table, which CalcLut computes from the
+        /// contrast, gamma and lightness parameters.
         /// </summary>
         public CImageProcessConfig(long i64ColorCorrectionParam)
         {
@@ -49,8 +49,7 @@ namespace GxIAPINET
             m_stColorTransformFactor.fGain21 = 0.0f;
             m_stColorTransformFactor.fGain22 = 1.0f;
             
-            // Gamma and contrast tables must exist before __GetLut merges them into the combined
-            // table.
+            // __GetLut computes the combined table from the parameters, not from these two tables.
             __SetGammatLut();
             __SetContrastLut();
             __CalcCCParam();
@@ -105,7 +104,7 @@ namespace GxIAPINET
                 throw new CGalaxyException((Int32)(GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE),
                     String.Format("ContrastFactor Range is {0}~{1}", CONTRAST_FACTOR_MIN, CONTRAST_FACTOR_MAX));
             }
-            // The contrast table is rebuilt first because the combined table is derived from it.
+            // Both the contrast table and the combined table depend on the contrast parameter.
             __SetContrastLut();
             __GetLut();
         }
@@ -122,7 +121,7 @@ namespace GxIAPINET
                 throw new CGalaxyException((Int32)(GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE),
                     String.Format("GammaFactor Range is {0}~{1}", GAMMA_FACTOR_MIN, GAMMA_FACTOR_MAX));
             }
-            // Gamma table first, then the combined table, for the same reason as contrast.
+            // Both the gamma table and the combined table depend on the gamma parameter.
             __SetGammatLut();
             __GetLut();
         }
@@ -452,8 +451,9 @@ namespace GxIAPINET
         public CImageProcessConfig Clone()
         {
             // Gamma, lightness, saturation and the transform go through setters so the copy
-            // rebuilds its own tables; contrast is assigned directly and its table is not rebuilt,
-            // so the copy's combined table reflects the default contrast.
+            // rebuilds its own tables; contrast is assigned directly and its own table is not
+            // rebuilt, but it is assigned first and the setters' __GetLut computes the combined
+            // table from it, so the copy's combined table reflects the copied contrast.
             CImageProcessConfig stConfig = new CImageProcessConfig(m_nColorCorrectionParam);
             //新拷贝一份图像处理配置
             stConfig.m_nContrastFactor = m_nContrastFactor;

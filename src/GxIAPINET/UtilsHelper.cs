@@ -40,10 +40,6 @@ namespace GxIAPINET
         public static extern IntPtr MemcpyWindows(IntPtr dest, IntPtr src, int count);
 
         /// <summary>
-        /// Argument order differs from Buffer.MemoryCopy: destSize is the destination capacity, and
-        /// the copy throws if srcSize exceeds it.
-        /// </summary>
-        /// <summary>
         /// Frees a block from Marshal.AllocHGlobal and zeroes the pointer, so a second call does
         /// nothing.
         /// </summary>
@@ -56,6 +52,10 @@ namespace GxIAPINET
             }
         }
 
+        /// <summary>
+        /// Argument order differs from Buffer.MemoryCopy: destSize is the destination capacity, and
+        /// the copy throws if srcSize exceeds it.
+        /// </summary>
         public static unsafe void Memcpy(IntPtr source, long srcSize, IntPtr dest, long destSize)
         {
             System.Buffer.MemoryCopy(source.ToPointer(), dest.ToPointer(), destSize, srcSize);
