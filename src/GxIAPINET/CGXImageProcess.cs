@@ -87,19 +87,24 @@ namespace GxIAPINET
 
             __CheckHandle();
 
-            m_emPixelFormatEntry = stImgInfo.emSrcFormat;
+            // The pixel format, the scratch buffer, the converter and the config lock field are
+            // this instance's, so one call at a time uses them.
+            lock (m_objLockerHandle)
+            {
+                m_emPixelFormatEntry = stImgInfo.emSrcFormat;
 
-            if(ImageHelper.GEV_IS_RGB((uint)m_emPixelFormatEntry))
-            {
-                __RGBImgProcess(stImgInfo, pOutputBuf, objCfg);
-            }
-            else if(ImageHelper.GEV_IS_GRAY((uint)m_emPixelFormatEntry))
-            {
-                __MonoImgProcess(stImgInfo, pOutputBuf, objCfg);
-            } 
-            else
-            {
-                __BayerImgProcess(stImgInfo, pOutputBuf, objCfg);
+                if(ImageHelper.GEV_IS_RGB((uint)m_emPixelFormatEntry))
+                {
+                    __RGBImgProcess(stImgInfo, pOutputBuf, objCfg);
+                }
+                else if(ImageHelper.GEV_IS_GRAY((uint)m_emPixelFormatEntry))
+                {
+                    __MonoImgProcess(stImgInfo, pOutputBuf, objCfg);
+                } 
+                else
+                {
+                    __BayerImgProcess(stImgInfo, pOutputBuf, objCfg);
+                }
             }
         }
 

@@ -197,7 +197,8 @@ namespace GxIAPINET.Tests
         [Fact]
         public void StandAloneProcessingOfMonoBayerAndDefects()
         {
-            IImageProcessConfig objCfg = Open(GigESN).CreateImageProcessConfig();
+            IGXDevice objDevice = Open(GigESN);
+            IImageProcessConfig objCfg = objDevice.CreateImageProcessConfig();
             IGXImageProcess objProcess = Factory.CreateImageProcess();
 
             // Mono8: the combined table of the config, then the rows flipped.
@@ -289,6 +290,25 @@ namespace GxIAPINET.Tests
             IntPtr pDefects = Native(BitConverter.GetBytes(3u * 16 + 5));
             objProcess.StaticDefectCorrection(Native(arrRamp), pOut, stDefect, pDefects, 4);
             Assert.Equal(arrExpected, Read(pOut, arrRamp.Length));
+
+            // Two threads share the instance, each with its own config and Mono10 frame (bits 2..9
+            // kept), and each gets its own frame's pixels back.
+            Action[] arrRuns = new[] { 10, 200 }.Select(v =>
+            {
+                IImageProcessConfig objOwn = objDevice.CreateImageProcessConfig();
+                objOwn.SetValidBit(GX_VALID_BIT_LIST.GX_BIT_2_9);
+                GX_IMAGE_INFO stOwn = Info(Native(Enumerable.Repeat(BitConverter.GetBytes((ushort)(v << 2)), 64 * 48).SelectMany(b => b).ToArray()), 64, 48, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_MONO10);
+                IntPtr pOwn = Native(null, 64 * 48);
+                return (Action)(() =>
+                {
+                    for (int i = 0; i < 300; i++)
+                    {
+                        objProcess.ImageImprovment(ref stOwn, pOwn, objOwn);
+                        Assert.All(Read(pOwn, 64 * 48), b => Assert.Equal(v, b));
+                    }
+                });
+            }).ToArray();
+            System.Threading.Tasks.Task.WaitAll(arrRuns.Select(System.Threading.Tasks.Task.Run).ToArray());
         }
 
         [Fact]
