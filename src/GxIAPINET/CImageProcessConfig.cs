@@ -196,14 +196,14 @@ namespace GxIAPINET
         private bool GetSSSE3Support()
         {
             bool bSSSE3Support = false;
-            // On Windows the runtime reports SSSE3 directly; on Linux and macOS the code searches
-            // /proc/cpuinfo for the text "ssse3".
-            if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Windows))
+            // On Windows and macOS (which has no /proc/cpuinfo) the runtime reports SSSE3 directly;
+            // on Linux the code searches /proc/cpuinfo for the text "ssse3".
+            if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Windows) ||
+                System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.OSX))
             {
                 bSSSE3Support = System.Runtime.Intrinsics.X86.Ssse3.IsSupported;
             }
-            else if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Linux) ||
-                     System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.OSX))
+            else if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Linux))
             {
                 // ReadAllText throws if /proc/cpuinfo is missing, and that exception escapes
                 // EnableAccelerate.
@@ -450,13 +450,11 @@ namespace GxIAPINET
 
         public CImageProcessConfig Clone()
         {
-            // Gamma, lightness, saturation and the transform go through setters so the copy
-            // rebuilds its own tables; contrast is assigned directly and its own table is not
-            // rebuilt, but it is assigned first and the setters' __GetLut computes the combined
-            // table from it, so the copy's combined table reflects the copied contrast.
+            // Contrast, gamma, lightness, saturation and the transform go through setters so the
+            // copy rebuilds its own tables from the copied values.
             CImageProcessConfig stConfig = new CImageProcessConfig(m_nColorCorrectionParam);
             //新拷贝一份图像处理配置
-            stConfig.m_nContrastFactor = m_nContrastFactor;
+            stConfig.SetContrastParam(this.m_nContrastFactor);
             stConfig.SetGammaParam(this.m_dGammaFactor);
             stConfig.SetLightnessParam(this.m_nLightnessFactor);
             stConfig.SetSaturationParam(this.m_nSaturationFactor);
