@@ -227,7 +227,16 @@ namespace GxIAPINET
 
                 //未找到
                 GEV_DEVICE_INFO_INTERNAL cDeviceInfo = new GEV_DEVICE_INFO_INTERNAL();
-                __UpdateDeviceInfo(pDevHandle, ref cDeviceInfo, emAccessMode);
+                // A failed read closes the device again, so it is not left open with no object.
+                try
+                {
+                    __UpdateDeviceInfo(pDevHandle, ref cDeviceInfo, emAccessMode);
+                }
+                catch (Exception)
+                {
+                    GxIAPI.GXCloseDevice(pDevHandle);
+                    throw;
+                }
 
                 CGXDeviceInfo cGXDeviceInfo = new CGXDeviceInfo(new GX_FULL_DEVICE_INFO());
                 cGXDeviceInfo.SetDeviceInfo(cDeviceInfo);
