@@ -164,12 +164,12 @@ namespace GxIAPINET
             return m_pFrameData.pImgBuf;
         }
         /// <summary>
-        /// Copies width*height bytes, one byte per pixel. For a 640x480 frame that is 307200 bytes,
-        /// so the destination must hold at least that many.
+        /// Copies the whole raw payload (GetPayloadSize bytes), so the destination must hold at
+        /// least that many: 307200 for a 640x480 Mono8 frame, twice that for Mono12.
         /// </summary>
         public override void GetBuffer(byte[] pDstBuffer)
         {
-            int nImgSize = m_pFrameData.nWidth * m_pFrameData.nHeight;
+            int nImgSize = m_pFrameData.nImgSize;
             Marshal.Copy(m_pFrameData.pImgBuf, pDstBuffer, 0, nImgSize);
         }
         public override IntPtr GetUserParam()

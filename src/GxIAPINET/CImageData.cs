@@ -229,10 +229,9 @@ namespace GxIAPINET
 
         public override void GetBuffer(byte[] pDstBuffer)
         {
-            // Copies exactly width × height bytes from the raw buffer, whatever the pixel format.
-            // For example, 640 × 480 copies 307200 bytes, so the destination array must hold at
-            // least that many.
-            UInt32 nImageSize = (UInt32)(m_pFrameData.nWidth * m_pFrameData.nHeight);
+            // Copies the whole raw payload (GetPayloadSize bytes), so the destination array must
+            // hold at least that many: 307200 for 640 × 480 Mono8, twice that for Mono12.
+            UInt32 nImageSize = (UInt32)m_pFrameData.nImgSize;
             Marshal.Copy(m_pFrameData.pImgBuf, pDstBuffer, 0, (Int32)nImageSize);
         }
 

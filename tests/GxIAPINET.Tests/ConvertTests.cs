@@ -119,6 +119,11 @@ namespace GxIAPINET.Tests
                     Assert.Equal(high, Read(objFrame.ConvertToRaw8(GX_VALID_BIT_LIST.GX_BIT_4_11), w * h));
                     Fails(GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, () => objFrame.ConvertToRaw8(GX_VALID_BIT_LIST.GX_BIT_5_12));
 
+                    // The raw copy is the whole payload, not one byte a pixel.
+                    byte[] copy = new byte[objFrame.GetPayloadSize()];
+                    objFrame.GetBuffer(copy);
+                    Assert.Equal(Read(objFrame.GetBuffer(), copy.Length), copy);
+
                     // The converter takes the frame itself too.
                     ulong nSize = objConvert.GetBufferSizeForConversion(objFrame);
                     Assert.Equal((ulong)(w * h), nSize);
