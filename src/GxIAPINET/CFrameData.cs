@@ -244,11 +244,11 @@ namespace GxIAPINET
             ImageHelper.CheckValidBit((GX_PIXEL_FORMAT_ENTRY)m_pFrameData.nPixelFormat, emValidBits);
             //目标缓存已经有对应结果的图,不需要再转换;
             bool bIsSameConvertParam = false;
-            // This comparison is made before the lock is taken.
-            bIsSameConvertParam = ((m_emValidBits24 == emValidBits) && (m_emConvertType24 == emConvertType) && (m_bFlip24 == bFlip));
 
             lock (m_objLocker)
             {
+                // This comparison is made under the lock.
+                bIsSameConvertParam = ((m_emValidBits24 == emValidBits) && (m_emConvertType24 == emConvertType) && (m_bFlip24 == bFlip));
                 if (m_bIsUpdateToRGB24)
                 {
                     __ConvertToRGB24(emValidBits, emConvertType, bFlip);
@@ -274,10 +274,10 @@ namespace GxIAPINET
             ImageHelper.CheckValidBit((GX_PIXEL_FORMAT_ENTRY)m_pFrameData.nPixelFormat, emValidBits);
             //目标缓存已经有对应结果的图,不需要再转换;
             bool bIsSameConvertParam = false;
-            bIsSameConvertParam = ((m_emValidBits24 == emValidBits) && (m_emConvertType24 == emConvertType) && (m_bFlip24 == bFlip));
             
             lock (m_objLocker)
             {
+                bIsSameConvertParam = ((m_emValidBits24 == emValidBits) && (m_emConvertType24 == emConvertType) && (m_bFlip24 == bFlip));
                 if (m_bIsUpdateToRGB24)
                 {
                    __ConvertToRGB24(emValidBits, emConvertType,bFlip);
@@ -439,10 +439,10 @@ namespace GxIAPINET
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSetValidBits(m_hImgFormatConvert, emValidBits), "DxImageFormatConvertGetBufferSizeForConversion");
 
 
-                DxImageProc.DxImageFormatConvert(
+                ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvert(
                     m_hImgFormatConvert, m_pFrameData.pImgBuf, nInBufLen, m_pConvertRGB24,
                     nOutBufLen, (GX_PIXEL_FORMAT_ENTRY)m_pFrameData.nPixelFormat, (uint)m_pFrameData.nWidth,
-                    (uint)m_pFrameData.nHeight, bFlip);
+                    (uint)m_pFrameData.nHeight, bFlip), "DxImageFormatConvert");
             }
             else if (ImageHelper.GEV_IS_BGR8((UInt32)m_pFrameData.nPixelFormat))
             {
@@ -587,10 +587,15 @@ namespace GxIAPINET
                     (uint)m_pFrameData.nHeight, ref nPrceesBufLen), "DxImageFormatConvertGetBufferSizeForConversion");
                 IntPtr pBufProcess = Marshal.AllocHGlobal(nPrceesBufLen);
                 ErrorHelper.CheckPointer(pBufProcess);
-                ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvert(
+                int nConvertRet = DxImageProc.DxImageFormatConvert(
                     m_hImgFormatConvert, m_pFrameData.pImgBuf, nInBufLen, pBufProcess,
                     nPrceesBufLen, enuPixelFormat, (uint)m_pFrameData.nWidth,
-                    (uint)m_pFrameData.nHeight, objCImageCfg.IsConvertFlip()), "DxImageFormatConvert");
+                    (uint)m_pFrameData.nHeight, objCImageCfg.IsConvertFlip());
+                if (nConvertRet != 0)
+                {
+                    Marshal.FreeHGlobal(pBufProcess);
+                    ErrorHelper.CheckDxErrorCode(nConvertRet, "DxImageFormatConvert");
+                }
                 // The return code is checked only after the temporary buffer has been freed.
                 int ret = DxImageProc.DxImageImprovmentEx(
                     pBufProcess, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight,

@@ -480,16 +480,16 @@ namespace GxIAPINET
         public override IGXInterface GetInterface(uint nIndex)
         {
             __CheckInit();
-            int iCount = m_listGXInterface.Count;
-            // The index is 1-based, so the valid range is 1..Count. For example, with 2
-            // interfaces, 1 and 2 are accepted and 0 or 3 throw. The count is read outside the
-            // lock.
-            if (nIndex <= 0 || nIndex > iCount)
-            {
-                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "nIndex out of range");
-            }
             lock (m_objLockManager)
             {
+                int iCount = m_listGXInterface.Count;
+                // The index is 1-based, so the valid range is 1..Count. For example, with 2
+                // interfaces, 1 and 2 are accepted and 0 or 3 throw. The count is read under the
+                // same lock as the list.
+                if (nIndex <= 0 || nIndex > iCount)
+                {
+                    throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "nIndex out of range");
+                }
                 return m_listGXInterface[(int)nIndex - 1];
             }
         }

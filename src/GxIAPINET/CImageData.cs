@@ -300,14 +300,14 @@ namespace GxIAPINET
             ImageHelper.CheckValidBit((GX_PIXEL_FORMAT_ENTRY)(m_pFrameData.nPixelFormat), emValidBits);
 
             bool bIsParaSame = false;
-            // The comparison with the remembered parameters is made before the lock is taken.
-            // Valid bits, interpolation type and flip must all match for the cached RGB24 buffer
-            // to be reused.
-            bIsParaSame = m_emValidBits24 == emValidBits &&
-                          m_emConvertType24 == emConvertType &&
-                          m_bFlip24 == bFlip;
             lock (m_objLocker)
             {
+                // The comparison with the remembered parameters is made under the lock. Valid
+                // bits, interpolation type and flip must all match for the cached RGB24 buffer to
+                // be reused.
+                bIsParaSame = m_emValidBits24 == emValidBits &&
+                              m_emConvertType24 == emConvertType &&
+                              m_bFlip24 == bFlip;
                 //判断算法所需参数是否发生变化，传入不同值方便新老对象转换
                 if (!bIsParaSame)
                 {
@@ -331,12 +331,12 @@ namespace GxIAPINET
             ImageHelper.CheckValidBit((GX_PIXEL_FORMAT_ENTRY)(m_pFrameData.nPixelFormat), emValidBits);
 
             bool bIsParaSame = false;
-            // As in the pointer overload, the parameters are compared outside the lock.
-            bIsParaSame = m_emValidBits24 == emValidBits &&
-                          m_emConvertType24 == emConvertType &&
-                          m_bFlip24 == bFlip;
             lock (m_objLocker)
             {
+                // As in the pointer overload, the parameters are compared under the lock.
+                bIsParaSame = m_emValidBits24 == emValidBits &&
+                              m_emConvertType24 == emConvertType &&
+                              m_bFlip24 == bFlip;
                 //判断算法所需参数是否发生变化，传入不同值方便新老对象转换
                 if (!bIsParaSame)
                 {
@@ -930,8 +930,13 @@ namespace GxIAPINET
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, ref nRGBDestbufferSize), "DxImageFormatConvertGetBufferSizeForConversion");
                 IntPtr pConvertBuffer = Marshal.AllocHGlobal(nRGBDestbufferSize);
                 ErrorHelper.CheckPointer(pConvertBuffer);
-                ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, m_pFrameData.pImgBuf, nSrcbufferSize, pConvertBuffer, nRGBDestbufferSize,
-                            emPixelFormatEntry, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, objCfg.IsConvertFlip()), "DxImageFormatConvert");
+                int emConvertStatus = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, m_pFrameData.pImgBuf, nSrcbufferSize, pConvertBuffer, nRGBDestbufferSize,
+                            emPixelFormatEntry, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, objCfg.IsConvertFlip());
+                if (emConvertStatus != 0)
+                {
+                    Marshal.FreeHGlobal(pConvertBuffer);
+                    ErrorHelper.CheckDxErrorCode(emConvertStatus, "DxImageFormatConvert");
+                }
 
                 nBufferSrcRGB24Matrix = pConvertBuffer;
 
