@@ -308,7 +308,7 @@ namespace GxIAPINET.Tests
                     }
                 });
             }).ToArray();
-            System.Threading.Tasks.Task.WaitAll(arrRuns.Select(System.Threading.Tasks.Task.Run).ToArray());
+            System.Threading.Tasks.Parallel.Invoke(arrRuns);
         }
 
         [Fact]
