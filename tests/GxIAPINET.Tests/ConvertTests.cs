@@ -6,9 +6,9 @@ using Xunit;
 namespace GxIAPINET.Tests
 {
     /// <summary>
-    /// Job 18 (the format converter) and job 13 (a frame's pixels and conversions). Expected bytes
-    /// come from the stand-ins' rules: the camera's sample(x, y, n) and the converter's valid
-    /// bits, demosaic, flip and alpha (stubs/dximageproc/dx_convert.c).
+    /// The format converter and a frame's pixels and conversions. Expected bytes come from the
+    /// stand-ins' rules: the camera's sample(x, y, n) and the converter's valid bits, demosaic,
+    /// flip and alpha (stubs/dximageproc/dx_convert.c).
     /// </summary>
     public class ConvertTests : TestBase
     {

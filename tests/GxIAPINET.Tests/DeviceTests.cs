@@ -5,7 +5,7 @@ using Xunit;
 namespace GxIAPINET.Tests
 {
     /// <summary>
-    /// Jobs 2, 3 and 4: find cameras and interfaces, open and close cameras.
+    /// Find cameras and interfaces, open and close cameras.
     /// </summary>
     public class DeviceTests : TestBase
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace GxIAPINET.Tests
 {
     /// <summary>
-    /// Job 15: camera events. The stand-in queues one event per frame sent and takes a camera
+    /// Camera events. The stand-in queues one event per frame sent and takes a camera
     /// offline and back through its test-only call (stubs/gxiapi/gx_event.c).
     /// </summary>
     public class EventTests : TestBase

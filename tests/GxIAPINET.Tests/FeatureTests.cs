@@ -8,7 +8,7 @@ using Xunit;
 namespace GxIAPINET.Tests
 {
     /// <summary>
-    /// Jobs 5 to 8: features of every type, feature callbacks, ports, feature files.
+    /// Features of every type, feature callbacks, ports, feature files.
     /// </summary>
     public class FeatureTests : TestBase
     {
@@ -17,7 +17,6 @@ namespace GxIAPINET.Tests
             return Path.Combine(Path.GetTempPath(), "gx-" + Guid.NewGuid().ToString("N") + "-" + strName);
         }
 
-        // Job 5
         [Fact]
         public void EveryFeatureTypeOnTheCamera()
         {
@@ -71,7 +70,7 @@ namespace GxIAPINET.Tests
             Assert.NotEqual(0, remote.GetIntFeature("ColorCorrectionParam").GetValue());
         }
 
-        // Job 5: the other node maps of an opened camera.
+        // The other node maps of an opened camera.
         [Fact]
         public void FeaturesOnLocalDeviceInterfaceAndStream()
         {
@@ -115,7 +114,6 @@ namespace GxIAPINET.Tests
             Fails(GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, () => remote.GetRegisterFeature("UserData").SetBuffer(new byte[15]));
         }
 
-        // Job 6
         [Fact]
         public void FeatureCallbackUntilUnregistered()
         {
@@ -159,7 +157,6 @@ namespace GxIAPINET.Tests
             Assert.Empty(listCalls);
         }
 
-        // Job 7
         [Fact]
         public void PortReadWriteSingleAndStacked()
         {
@@ -232,7 +229,6 @@ namespace GxIAPINET.Tests
             Assert.Equal(new byte[4], arrBuffer);
         }
 
-        // Job 8
         [Fact]
         public void SaveLoadExportImport()
         {

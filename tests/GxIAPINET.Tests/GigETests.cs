@@ -7,7 +7,7 @@ using Xunit;
 namespace GxIAPINET.Tests
 {
     /// <summary>
-    /// Job 16: the GigE network calls, on the stand-in's GigE camera (stubs/gxiapi/gx_gige.c).
+    /// The GigE network calls, on the stand-in's GigE camera (stubs/gxiapi/gx_gige.c).
     /// </summary>
     public class GigETests : TestBase
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace GxIAPINET.Tests
 {
     /// <summary>
-    /// Job 1: start and stop the library, the log type, errors.
+    /// Start and stop the library, the log type, errors.
     /// </summary>
     public class LibraryTests : TestBase
     {

@@ -9,8 +9,8 @@ using Xunit;
 namespace GxIAPINET.Tests
 {
     /// <summary>
-    /// Jobs 14, 17, 19, 20: processing configuration, frame processing, stand-alone processing,
-    /// LUT functions, flat-field correction. Expected bytes follow the rules at the top of
+    /// Processing configuration, frame processing, stand-alone processing, LUT functions,
+    /// flat-field correction. Expected bytes follow the rules at the top of
     /// stubs/dximageproc/dx_process.c and dx_ffc.c.
     /// </summary>
     public class ProcessTests : TestBase

@@ -8,9 +8,9 @@ using Xunit;
 namespace GxIAPINET.Tests
 {
     /// <summary>
-    /// Jobs 9 to 12 and the chunk data of job 13: grabbing by polling, by buffer queue, by
-    /// callback, into user buffers. Frames follow the rule at the top of stubs/gxiapi/gx_stream.c;
-    /// a camera's frame time is its ExposureTime (10 ms at power-up).
+    /// Grabbing by polling, by buffer queue, by callback, into user buffers; chunk data. Frames
+    /// follow the rule at the top of stubs/gxiapi/gx_stream.c; a camera's frame time is its
+    /// ExposureTime (10 ms at power-up).
     /// </summary>
     public class StreamTests : TestBase
     {
