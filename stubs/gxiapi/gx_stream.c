@@ -89,7 +89,7 @@ typedef struct {
 } GX_FRAME_CALLBACK_PARAM;
 
 _Static_assert(sizeof(GX_FRAME_BUFFER) == 168 && sizeof(GX_FRAME_DATA) == 64 && sizeof(GX_FRAME_CALLBACK_PARAM) == 320,
-               "frame structs must match GxIAPINET.2.cs");
+               "frame structs must match GxTypes.cs");
 
 typedef void (*capture_fn)(GX_FRAME_CALLBACK_PARAM *frame);
 
