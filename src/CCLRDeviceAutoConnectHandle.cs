@@ -6,12 +6,12 @@ using GxIAPINET;
 /// </summary>
 internal class CCLRDeviceAutoConnectHandle : GX_DEVICE_AUTOCONNECT_CALLBACK_HANDLE, IDisposable
 {
-    private object m_obj = null;
+    private object m_objUserParam = null;
     private DeviceAutoConnectDelegate m_delDeviceNotify = null;
 
-    public CCLRDeviceAutoConnectHandle(object obj, DeviceAutoConnectDelegate delDeviceNotify)
+    public CCLRDeviceAutoConnectHandle(object objUserParam, DeviceAutoConnectDelegate delDeviceNotify)
     {
-        this.m_obj = obj;
+        this.m_objUserParam = objUserParam;
         this.m_delDeviceNotify = delDeviceNotify;
     }
 
@@ -26,18 +26,17 @@ internal class CCLRDeviceAutoConnectHandle : GX_DEVICE_AUTOCONNECT_CALLBACK_HAND
 
     public object GetObject()
     {
-        object m_obj = this.m_obj;
-        return m_obj;
+        return this.m_objUserParam;
     }
 
     /// <summary>
     /// No range check: numbers other than 0 or 1 reach the delegate as unnamed enum values.
     /// </summary>
-    public void OnDeviceAutoConnectCallback(uint featureID)
+    public void OnDeviceAutoConnectCallback(uint nAutoConnectStatus)
     {
-        GX_AUTO_CONNECTION_STATUS_ENTRY emAutoConnectStatus = (GX_AUTO_CONNECTION_STATUS_ENTRY)((int)featureID);
+        GX_AUTO_CONNECTION_STATUS_ENTRY emAutoConnectStatus = (GX_AUTO_CONNECTION_STATUS_ENTRY)nAutoConnectStatus;
         // A handle built with a null delegate throws NullReferenceException here.
-        this.m_delDeviceNotify(this.m_obj, emAutoConnectStatus);
+        this.m_delDeviceNotify(this.m_objUserParam, emAutoConnectStatus);
     }
 
     protected virtual void Dispose(bool disposing)

@@ -18,7 +18,7 @@ namespace GxIAPINET
         /// </summary>
         private IntPtr m_pConvertRGB24 = IntPtr.Zero;
         private IntPtr m_pConvertBit8Temp = IntPtr.Zero;
-        private IntPtr m_pProcessBit8 = IntPtr.Zero;
+        private IntPtr m_pConvertBit8 = IntPtr.Zero;
         private IntPtr m_pProcessRGB24 = IntPtr.Zero;
         private IntPtr m_parrCC = IntPtr.Zero;
         private IntPtr m_pProLut = IntPtr.Zero;
@@ -115,7 +115,7 @@ namespace GxIAPINET
             {
                 UtilsHelper.FreeHGlobal(ref m_pConvertRGB24);
                 UtilsHelper.FreeHGlobal(ref m_pConvertBit8Temp);
-                UtilsHelper.FreeHGlobal(ref m_pProcessBit8);
+                UtilsHelper.FreeHGlobal(ref m_pConvertBit8);
                 UtilsHelper.FreeHGlobal(ref m_pProcessRGB24);
                 UtilsHelper.FreeHGlobal(ref m_parrCC);
                 UtilsHelper.FreeHGlobal(ref m_pProLut);
@@ -204,7 +204,7 @@ namespace GxIAPINET
                 //更新上一次转换的有效位;
                 m_emValidBits8 = emValidBits;
 
-                return m_pProcessBit8;
+                return m_pConvertBit8;
             }
         }
         public override void ConvertToRaw8(GX_VALID_BIT_LIST emValidBits, byte[] pDstBuffer)
@@ -229,7 +229,7 @@ namespace GxIAPINET
                 // The 8-bit result is one byte per pixel, so pDstBuffer must hold width*height
                 // bytes.
                 int nImgSize = m_pFrameData.nWidth * m_pFrameData.nHeight;
-                Marshal.Copy(m_pProcessBit8, pDstBuffer, 0, nImgSize);
+                Marshal.Copy(m_pConvertBit8, pDstBuffer, 0, nImgSize);
 
                 //更新上一次转换的有效位;
                 m_emValidBits8 = emValidBits;
@@ -348,7 +348,7 @@ namespace GxIAPINET
         }
 
         /// <summary>
-        /// Fills m_pProcessBit8 with one byte per pixel from the current frame. An empty frame
+        /// Fills m_pConvertBit8 with one byte per pixel from the current frame. An empty frame
         /// throws OUT_OF_RANGE, and RGB frames throw INVALID_CALL because they have no
         /// single-channel form here.
         /// </summary>
@@ -366,16 +366,16 @@ namespace GxIAPINET
             }
 
             //创建一块推荐大小的图像数据缓冲区;
-            if (m_pProcessBit8 == IntPtr.Zero)
+            if (m_pConvertBit8 == IntPtr.Zero)
             {
-                m_pProcessBit8 = Marshal.AllocHGlobal(nImgSize);
+                m_pConvertBit8 = Marshal.AllocHGlobal(nImgSize);
             }
 
             // 8-bit data only needs copying. Packed formats go through the converter to MONO8. All
             // others are treated as 16-bit storage and reduced by the chosen valid bits.
             if (ImageHelper.IsPixelFormat8(m_pFrameData.nPixelFormat))
             {
-                UtilsHelper.Memcpy(m_pFrameData.pImgBuf, m_pFrameData.nImgSize, m_pProcessBit8, nImgSize);
+                UtilsHelper.Memcpy(m_pFrameData.pImgBuf, m_pFrameData.nImgSize, m_pConvertBit8, nImgSize);
             }
             else if (ImageHelper.GX_PIXEL_IS_PACKED((UInt32)m_pFrameData.nPixelFormat))
             {
@@ -392,14 +392,14 @@ namespace GxIAPINET
                 // gives different images for different values.
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSetValidBits(m_hImgFormatConvert, emValidBits), "DxImageFormatConvertSetValidBits");
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvert(
-                    m_hImgFormatConvert, m_pFrameData.pImgBuf, m_pFrameData.nImgSize, m_pProcessBit8,
+                    m_hImgFormatConvert, m_pFrameData.pImgBuf, m_pFrameData.nImgSize, m_pConvertBit8,
                     nOutBufLen, (GX_PIXEL_FORMAT_ENTRY)m_pFrameData.nPixelFormat, (uint)m_pFrameData.nWidth,
                     (uint)m_pFrameData.nHeight, false), "DxImageFormatConvert");
             }
             else
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxRaw16toRaw8(
-                    m_pFrameData.pImgBuf, m_pProcessBit8, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, emValidBits), "DxRaw16toRaw8");
+                    m_pFrameData.pImgBuf, m_pConvertBit8, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, emValidBits), "DxRaw16toRaw8");
             }
         }
 
@@ -500,17 +500,17 @@ namespace GxIAPINET
         /// </summary>
         private void __RGBImgProcess(ref CImageProcessConfig objCImageCfg)
         {
-            DX_RGB_CHANNEL_ORDER enPixelColorFilter;
+            DX_RGB_CHANNEL_ORDER emRGBChannelOrder;
             int nOutSize = m_pFrameData.nWidth * m_pFrameData.nHeight * 3;
 
             bool bIsRGB8 = ImageHelper.GEV_IS_RGB8((UInt32)m_pFrameData.nPixelFormat);
             if (bIsRGB8)
             {
-                enPixelColorFilter = DX_RGB_CHANNEL_ORDER.DX_ORDER_RGB;
+                emRGBChannelOrder = DX_RGB_CHANNEL_ORDER.DX_ORDER_RGB;
             }
             else//bgr8
             {
-                enPixelColorFilter = DX_RGB_CHANNEL_ORDER.DX_ORDER_BGR;
+                emRGBChannelOrder = DX_RGB_CHANNEL_ORDER.DX_ORDER_BGR;
             }
 
             IntPtr pGammaLut = objCImageCfg.GetGammatLut();
@@ -533,7 +533,7 @@ namespace GxIAPINET
             {
                 ErrorHelper.CheckDxErrorCode(
                     DxImageProc.DxImageImprovmentEx(m_pFrameData.pImgBuf, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight,
-                    objCImageCfg.GetColorCorrectionParam(), pContrastLut, pGammaLut, enPixelColorFilter), "DxImageImprovmentEx");
+                    objCImageCfg.GetColorCorrectionParam(), pContrastLut, pGammaLut, emRGBChannelOrder), "DxImageImprovmentEx");
             }
 
             GX_PIXEL_FORMAT_ENTRY enuPixelFormat = (GX_PIXEL_FORMAT_ENTRY)m_pFrameData.nPixelFormat;
@@ -581,15 +581,15 @@ namespace GxIAPINET
                     m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8), "DxImageFormatConvertSetOutputPixelFormat");
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSetValidBits(m_hImgFormatConvert, objCImageCfg.GetValidBit()), "DxImageFormatConvertSetValidBits");
 
-                int nPrceesBufLen = 0;
+                int nProcessBufLen = 0;
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(
                     m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8, (uint)m_pFrameData.nWidth,
-                    (uint)m_pFrameData.nHeight, ref nPrceesBufLen), "DxImageFormatConvertGetBufferSizeForConversion");
-                IntPtr pBufProcess = Marshal.AllocHGlobal(nPrceesBufLen);
+                    (uint)m_pFrameData.nHeight, ref nProcessBufLen), "DxImageFormatConvertGetBufferSizeForConversion");
+                IntPtr pBufProcess = Marshal.AllocHGlobal(nProcessBufLen);
                 ErrorHelper.CheckPointer(pBufProcess);
                 int nConvertRet = DxImageProc.DxImageFormatConvert(
                     m_hImgFormatConvert, m_pFrameData.pImgBuf, nInBufLen, pBufProcess,
-                    nPrceesBufLen, enuPixelFormat, (uint)m_pFrameData.nWidth,
+                    nProcessBufLen, enuPixelFormat, (uint)m_pFrameData.nWidth,
                     (uint)m_pFrameData.nHeight, objCImageCfg.IsConvertFlip());
                 if (nConvertRet != 0)
                 {
@@ -599,7 +599,7 @@ namespace GxIAPINET
                 // The return code is checked only after the temporary buffer has been freed.
                 int ret = DxImageProc.DxImageImprovmentEx(
                     pBufProcess, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight,
-                    objCImageCfg.GetColorCorrectionParam(), pContrastLut, pGammaLut, enPixelColorFilter);
+                    objCImageCfg.GetColorCorrectionParam(), pContrastLut, pGammaLut, emRGBChannelOrder);
 
                 Marshal.FreeHGlobal(pBufProcess);
                 ErrorHelper.CheckDxErrorCode(ret, "DxImageImprovmentEx");
@@ -658,7 +658,7 @@ namespace GxIAPINET
         /// </summary>
         private void __ColorImgProcess(CImageProcessConfig objCfg)
         {
-            COLOR_IMG_PROCESS emColorImgProcess = new COLOR_IMG_PROCESS(); ;
+            COLOR_IMG_PROCESS stColorImgProcess = new COLOR_IMG_PROCESS();
             GX_VALID_BIT_LIST emValidBits = (GX_VALID_BIT_LIST)(GX_VALID_BIT_LIST_INIT);
 
             int nImgSize = m_pFrameData.nWidth * m_pFrameData.nHeight;
@@ -669,7 +669,7 @@ namespace GxIAPINET
 
             //保存上一次的转换有效位数；
             emValidBits = objCfg.GetValidBit();
-            __GetColorImgProcess(ref objCfg, ref emColorImgProcess);
+            __GetColorImgProcess(ref objCfg, ref stColorImgProcess);
 
             //创建一个推荐大小的图像数据缓冲区;
             if (IntPtr.Zero == m_pProcessRGB24)
@@ -682,7 +682,7 @@ namespace GxIAPINET
             if (ImageHelper.IsPixelFormat8(m_pFrameData.nPixelFormat))//GVSP_8BIT
             {
                 //执行Byare图像处理;
-                ErrorHelper.CheckDxErrorCode(DxImageProc.DxRaw8ImgProcess(m_pFrameData.pImgBuf, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, ref emColorImgProcess), "DxRaw8ImgProcess");
+                ErrorHelper.CheckDxErrorCode(DxImageProc.DxRaw8ImgProcess(m_pFrameData.pImgBuf, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, ref stColorImgProcess), "DxRaw8ImgProcess");
             }
             else
             {
@@ -692,7 +692,7 @@ namespace GxIAPINET
                     m_pConvertBit8Temp = Marshal.AllocHGlobal((nImgSize));
                 }
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxRaw16toRaw8(m_pFrameData.pImgBuf, m_pConvertBit8Temp, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, emValidBits), "DxRaw16toRaw8");
-                ErrorHelper.CheckDxErrorCode(DxImageProc.DxRaw8ImgProcess(m_pConvertBit8Temp, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, ref emColorImgProcess), "DxRaw8ImgProcess");
+                ErrorHelper.CheckDxErrorCode(DxImageProc.DxRaw8ImgProcess(m_pConvertBit8Temp, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, ref stColorImgProcess), "DxRaw8ImgProcess");
             }
 
             // The saved settings are updated only after processing succeeds. A failed run
@@ -743,12 +743,12 @@ namespace GxIAPINET
                 throw new CGalaxyException(GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "Buffer length should not be zero");
             }
 
-            MONO_IMG_PROCESS emMonoImgProcess = new MONO_IMG_PROCESS();
+            MONO_IMG_PROCESS stMonoImgProcess = new MONO_IMG_PROCESS();
             GX_VALID_BIT_LIST emValidBits = (GX_VALID_BIT_LIST)(GX_VALID_BIT_LIST_INIT);
 
             //保存上一次的转换有效位数；
             emValidBits = objCfg.GetValidBit();
-            __GetMonoImgProcess(ref objCfg, ref emMonoImgProcess);
+            __GetMonoImgProcess(ref objCfg, ref stMonoImgProcess);
 
             //创建一个推荐大小的图像数据缓冲区;
             if (IntPtr.Zero == m_pProcessRGB24)
@@ -759,7 +759,7 @@ namespace GxIAPINET
             if (ImageHelper.IsPixelFormat8(m_pFrameData.nPixelFormat))//GVSP_8BIT
             {
                 //执行图像处理;
-                ErrorHelper.CheckDxErrorCode(DxImageProc.DxMono8ImgProcess(m_pFrameData.pImgBuf, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, ref emMonoImgProcess), "DxMono8ImgProcess");
+                ErrorHelper.CheckDxErrorCode(DxImageProc.DxMono8ImgProcess(m_pFrameData.pImgBuf, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, ref stMonoImgProcess), "DxMono8ImgProcess");
             }
             else
             {
@@ -792,7 +792,7 @@ namespace GxIAPINET
                 }
                 // Both wide-format paths leave 8-bit data in the temporary buffer, which is the
                 // input to mono processing.
-                ErrorHelper.CheckDxErrorCode(DxImageProc.DxMono8ImgProcess(m_pConvertBit8Temp, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, ref emMonoImgProcess), "DxMono8ImgProcess");
+                ErrorHelper.CheckDxErrorCode(DxImageProc.DxMono8ImgProcess(m_pConvertBit8Temp, m_pProcessRGB24, (uint)m_pFrameData.nWidth, (uint)m_pFrameData.nHeight, ref stMonoImgProcess), "DxMono8ImgProcess");
             }
 
             // Only the settings that mono processing reads are saved. These match the fields

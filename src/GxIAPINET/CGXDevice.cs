@@ -30,14 +30,14 @@ namespace GxIAPINET
 		/// <summary>
 		/// Constructor of device class
 		/// </summary>
-		/// <param name="pDeviceHand">Device handle</param>
+		/// <param name="pDeviceHandle">Device handle</param>
 		/// <param name="objInterface">Device corresponding to interface objects</param>
 		/// <param name="info">Device information object</param>
-		public CGXDevice(IntPtr pDeviceHand, IGXInterface objInterface, IGXDeviceInfo info)
+		public CGXDevice(IntPtr pDeviceHandle, IGXInterface objInterface, IGXDeviceInfo info)
 		{
 			// The remote handle is the one passed in; the local handle is derived from it here, so
 			// the native open must already have succeeded.
-			m_pDeviceHandleRemote =pDeviceHand;
+			m_pDeviceHandleRemote =pDeviceHandle;
 			m_objInterface = objInterface;
 			m_deviceInfo = info;
 			ErrorHelper.CheckGxErrorCode(GxIAPI.GXGetLocalDeviceHandleFromDev(m_pDeviceHandleRemote, ref m_pDeviceHandleLocal));
@@ -208,7 +208,7 @@ namespace GxIAPINET
 			ErrorHelper.CheckInit();
 			__CheckIsOpened();
 			CGX_DEVICE_OFFLINE_CALLBACK_HANDLE handle = (CGX_DEVICE_OFFLINE_CALLBACK_HANDLE)hCallback;
-			ErrorHelper.CheckGxErrorCode(GxIAPI.GXUnregisterDeviceOfflineCallback(m_pDeviceHandleRemote, handle.GetHanlde()));
+			ErrorHelper.CheckGxErrorCode(GxIAPI.GXUnregisterDeviceOfflineCallback(m_pDeviceHandleRemote, handle.GetHandle()));
 		}
 
         /// <summary>
@@ -425,8 +425,8 @@ namespace GxIAPINET
 		/// <summary>
         /// Offline event callback processing function
 		/// </summary>
-        /// <param name="objUserParam">User custom parameters registered with the device Callback</param>
-        private void __OfflineCallback(IntPtr objUserParam)
+        /// <param name="pUserParam">User custom parameters registered with the device Callback</param>
+        private void __OfflineCallback(IntPtr pUserParam)
 		{
             // Determine whether the registered callback function is empty
 			if(m_offlineDelegate != null)
@@ -439,8 +439,8 @@ namespace GxIAPINET
         /// <summary>
         /// Device disconnection callback processing function
         /// </summary>
-        /// <param name="objUserParam">User custom parameters registered with the device Callback</param>
-        private void __DisconnectCallback(IntPtr objUserParam)
+        /// <param name="pUserParam">User custom parameters registered with the device Callback</param>
+        private void __DisconnectCallback(IntPtr pUserParam)
         {
             // Determine whether the registered callback function is empty
 			if(m_disconnectDelegate != null)
@@ -453,8 +453,8 @@ namespace GxIAPINET
         /// <summary>
         /// Device reconnection callback processing function
         /// </summary>
-        /// <param name="objUserParam">User custom parameters registered with the device Callback</param>
-        private void __ReconnectCallback(IntPtr objUserParam)
+        /// <param name="pUserParam">User custom parameters registered with the device Callback</param>
+        private void __ReconnectCallback(IntPtr pUserParam)
         {
             // Determine whether the registered callback function is empty
 			if(m_reconnectDelegate != null)

@@ -46,38 +46,38 @@ namespace GxIAPINET
 					// The raw union bytes are copied into unmanaged memory so they can be
 					// marshalled as a structure. The buffer is freed right after, since the
 					// structure has already been copied out into managed memory.
-					IntPtr prt = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(GX_FULL_GEV_DEVICE_INFO)));
+					IntPtr pGevInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(GX_FULL_GEV_DEVICE_INFO)));
 					// The copy length is the structure size, so the byte array must be at least
 					// that long or Marshal.Copy throws.
-					Marshal.Copy(stDeviceInfo.deviceInfo.stGEVDevInfo, 0, prt, Marshal.SizeOf(typeof(GX_FULL_GEV_DEVICE_INFO)));
-					gevInfo = (GX_FULL_GEV_DEVICE_INFO)Marshal.PtrToStructure(prt, typeof(GX_FULL_GEV_DEVICE_INFO));
-                    Marshal.FreeHGlobal(prt);
+					Marshal.Copy(stDeviceInfo.deviceInfo.stGEVDevInfo, 0, pGevInfo, Marshal.SizeOf(typeof(GX_FULL_GEV_DEVICE_INFO)));
+					gevInfo = (GX_FULL_GEV_DEVICE_INFO)Marshal.PtrToStructure(pGevInfo, typeof(GX_FULL_GEV_DEVICE_INFO));
+                    Marshal.FreeHGlobal(pGevInfo);
                     __CopyGEVDeviceInfo(gevInfo);
 					break;
 				// CXP, U3V and USB devices fill only the name fields; their network fields stay
 				// empty strings.
 				case GX_DEVICE_CLASS_LIST.GX_DEVICE_CLASS_CXP:
 					GX_FULL_CXP_DEVICE_INFO cxpInfo = new GX_FULL_CXP_DEVICE_INFO();
-					IntPtr prt2 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(GX_FULL_CXP_DEVICE_INFO)));
-					Marshal.Copy(stDeviceInfo.deviceInfo.stCXPDevInfo, 0, prt2, Marshal.SizeOf(typeof(GX_FULL_CXP_DEVICE_INFO)));
-					cxpInfo = (GX_FULL_CXP_DEVICE_INFO)Marshal.PtrToStructure(prt2, typeof(GX_FULL_CXP_DEVICE_INFO));
-                    Marshal.FreeHGlobal(prt2);
+					IntPtr pCxpInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(GX_FULL_CXP_DEVICE_INFO)));
+					Marshal.Copy(stDeviceInfo.deviceInfo.stCXPDevInfo, 0, pCxpInfo, Marshal.SizeOf(typeof(GX_FULL_CXP_DEVICE_INFO)));
+					cxpInfo = (GX_FULL_CXP_DEVICE_INFO)Marshal.PtrToStructure(pCxpInfo, typeof(GX_FULL_CXP_DEVICE_INFO));
+                    Marshal.FreeHGlobal(pCxpInfo);
                     __CopyCXPDeviceInfo(cxpInfo);
 					break;
 				case GX_DEVICE_CLASS_LIST.GX_DEVICE_CLASS_U3V:
 					GX_FULL_U3V_DEVICE_INFO u3vInfo = new GX_FULL_U3V_DEVICE_INFO();
-					IntPtr prt3 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(GX_FULL_U3V_DEVICE_INFO)));
-					Marshal.Copy(stDeviceInfo.deviceInfo.stU3VDevInfo, 0, prt3, Marshal.SizeOf(typeof(GX_FULL_U3V_DEVICE_INFO)));
-					u3vInfo = (GX_FULL_U3V_DEVICE_INFO)Marshal.PtrToStructure(prt3, typeof(GX_FULL_U3V_DEVICE_INFO));
-                    Marshal.FreeHGlobal(prt3);
+					IntPtr pU3vInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(GX_FULL_U3V_DEVICE_INFO)));
+					Marshal.Copy(stDeviceInfo.deviceInfo.stU3VDevInfo, 0, pU3vInfo, Marshal.SizeOf(typeof(GX_FULL_U3V_DEVICE_INFO)));
+					u3vInfo = (GX_FULL_U3V_DEVICE_INFO)Marshal.PtrToStructure(pU3vInfo, typeof(GX_FULL_U3V_DEVICE_INFO));
+                    Marshal.FreeHGlobal(pU3vInfo);
                     __CopyU3VDeviceInfo(u3vInfo);
 					break;
 				case GX_DEVICE_CLASS_LIST.GX_DEVICE_CLASS_USB2:
 					GX_FULL_USB_DEVICE_INFO usbInfo = new GX_FULL_USB_DEVICE_INFO();
-					IntPtr prt4 = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(GX_FULL_USB_DEVICE_INFO)));
-					Marshal.Copy(stDeviceInfo.deviceInfo.stUSBDevInfo, 0, prt4, Marshal.SizeOf(typeof(GX_FULL_USB_DEVICE_INFO)));
-					usbInfo = (GX_FULL_USB_DEVICE_INFO)Marshal.PtrToStructure(prt4, typeof(GX_FULL_USB_DEVICE_INFO));
-                    Marshal.FreeHGlobal(prt4);
+					IntPtr pUsbInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(GX_FULL_USB_DEVICE_INFO)));
+					Marshal.Copy(stDeviceInfo.deviceInfo.stUSBDevInfo, 0, pUsbInfo, Marshal.SizeOf(typeof(GX_FULL_USB_DEVICE_INFO)));
+					usbInfo = (GX_FULL_USB_DEVICE_INFO)Marshal.PtrToStructure(pUsbInfo, typeof(GX_FULL_USB_DEVICE_INFO));
+                    Marshal.FreeHGlobal(pUsbInfo);
                     __CopyUSBDeviceInfo(usbInfo);
 					break;
 				default:

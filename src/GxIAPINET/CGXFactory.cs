@@ -212,11 +212,11 @@ namespace GxIAPINET
                     {
                         // __GetInterfaceHandle returns zero on failure rather than throwing.
                         pInterfaceHandle = __GetInterfaceHandle(pDevHandle);
-                        foreach (CGXInterface tmp in m_listGXInterface)
+                        foreach (CGXInterface objInterface in m_listGXInterface)
                         {
-                            if (pInterfaceHandle == tmp.GetHandle())
+                            if (pInterfaceHandle == objInterface.GetHandle())
                             {
-                                cGXInterface = tmp;
+                                cGXInterface = objInterface;
                             }
                         }
                         cGXDevice = new CGXDevice(pDevHandle, cGXInterface, info);
@@ -273,11 +273,11 @@ namespace GxIAPINET
 
                         CGXInterface cGXInterface = null;
                         nint pInterfaceHandle = __GetInterfaceHandle(pDevHandle);
-                        foreach (CGXInterface tmp in m_listGXInterface)
+                        foreach (CGXInterface objInterface in m_listGXInterface)
                         {
-                            if (pInterfaceHandle == tmp.GetHandle())
+                            if (pInterfaceHandle == objInterface.GetHandle())
                             {
-                                cGXInterface = tmp;
+                                cGXInterface = objInterface;
                             }
                         }
 
@@ -316,11 +316,11 @@ namespace GxIAPINET
 
                         CGXInterface cGXInterface = null;
                         nint pInterfaceHandle = __GetInterfaceHandle(pDevHandle);
-                        foreach (CGXInterface tmp in m_listGXInterface)
+                        foreach (CGXInterface objInterface in m_listGXInterface)
                         {
-                            if (pInterfaceHandle == tmp.GetHandle())
+                            if (pInterfaceHandle == objInterface.GetHandle())
                             {
-                                cGXInterface = tmp;
+                                cGXInterface = objInterface;
                             }
                         }
 
@@ -359,11 +359,11 @@ namespace GxIAPINET
 
                         CGXInterface cGXInterface = null;
                         nint pInterfaceHandle = __GetInterfaceHandle(pDevHandle);
-                        foreach (CGXInterface tmp in m_listGXInterface)
+                        foreach (CGXInterface objInterface in m_listGXInterface)
                         {
-                            if (pInterfaceHandle == tmp.GetHandle())
+                            if (pInterfaceHandle == objInterface.GetHandle())
                             {
-                                cGXInterface = tmp;
+                                cGXInterface = objInterface;
                             }
                         }
 
@@ -382,11 +382,11 @@ namespace GxIAPINET
             {
                 // Only the first entry equal to the argument is removed. Breaking out at once
                 // avoids changing the list while enumerating it. An unknown device is ignored.
-                foreach (IGXDevice tmp in m_listGxDeviceOpened)
+                foreach (IGXDevice objDevice in m_listGxDeviceOpened)
                 {
-                    if (tmp.Equals(objIGXDevice))
+                    if (objDevice.Equals(objIGXDevice))
                     {
-                        m_listGxDeviceOpened.Remove(tmp);
+                        m_listGxDeviceOpened.Remove(objDevice);
                         break;
                     }
                 }
@@ -415,9 +415,9 @@ namespace GxIAPINET
         {
             // Convenience overload. It takes the same lock and clears the same caches as the
             // list-filling version, and returns an empty array when no device is found.
-            List<IGXDeviceInfo> vectorDeviceInfo = new List<IGXDeviceInfo>();
-            UpdateDeviceList(nTimeout, vectorDeviceInfo);
-            return vectorDeviceInfo.ToArray();
+            List<IGXDeviceInfo> listDeviceInfo = new List<IGXDeviceInfo>();
+            UpdateDeviceList(nTimeout, listDeviceInfo);
+            return listDeviceInfo.ToArray();
         }
 
         // 创建图像格式转化类

@@ -182,8 +182,8 @@ namespace GxIAPINET
 
             //移动到CGXFeatureControl函数
             GXFeatureCallBackByString featureCallBackByString = new GXFeatureCallBackByString((strName, pUserParam) => __FeatureCallback(strName, objUserParam, delFeatureNotify));
-            nint pCallbackParam = IntPtr.Zero;
-            int status = GxIAPI.GXRegisterFeatureCallbackByString(m_pHandle, pUser, featureCallBackByString, strFeatureName, ref pCallbackParam);
+            nint pCallbackHandle = IntPtr.Zero;
+            int status = GxIAPI.GXRegisterFeatureCallbackByString(m_pHandle, pUser, featureCallBackByString, strFeatureName, ref pCallbackHandle);
 
             // The handle is freed before the status is checked, so it is released on both success
             // and failure.
@@ -195,8 +195,8 @@ namespace GxIAPINET
             m_listFeatureCallBackByString.Add(featureCallBackByString);
             // Each registration's wrapper carries its own user parameter and delegate; its feature
             // name is kept by handle for UnregisterFeatureCallback.
-            m_dicFeatureName[pCallbackParam] = strFeatureName;
-            return new CGX_FEATURE_CALLBACK_HANDLE(pCallbackParam);
+            m_dicFeatureName[pCallbackHandle] = strFeatureName;
+            return new CGX_FEATURE_CALLBACK_HANDLE(pCallbackHandle);
         }
         //注销属性回调函数
         public override void UnregisterFeatureCallback(GX_FEATURE_CALLBACK_HANDLE hCallback)
@@ -220,8 +220,8 @@ namespace GxIAPINET
                 throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, "Size should not be zero");
             }
             __CheckHandle();
-            nint pSize = Marshal.AllocHGlobal((int)piSize);
-            if (pSize == IntPtr.Zero)
+            nint pBuffer = Marshal.AllocHGlobal((int)piSize);
+            if (pBuffer == IntPtr.Zero)
             {
                 throw new CGalaxyException(-15, "Memory allocate failed");
             }
@@ -229,18 +229,18 @@ namespace GxIAPINET
             ulong tempSize = (ulong)piSize;
             // tempSize goes in as the capacity and comes back as the number of bytes read. Only
             // that many bytes are copied, so buffer must hold at least piSize bytes.
-            int status = GxIAPI.GXReadPort(m_pHandle, uiAddress, pSize, ref tempSize);
+            int status = GxIAPI.GXReadPort(m_pHandle, uiAddress, pBuffer, ref tempSize);
             if (status != (int)GX_STATUS_LIST.GX_STATUS_SUCCESS)
             {
                 // The unmanaged block is freed before the error is raised, so the throw does not
                 // skip the free.
-                Marshal.FreeHGlobal(pSize);
+                Marshal.FreeHGlobal(pBuffer);
                 ErrorHelper.CheckGxErrorCode(status);
             }
             piSize = (uint)tempSize;
-            Marshal.Copy(pSize, buffer, 0, (int)piSize);
+            Marshal.Copy(pBuffer, buffer, 0, (int)piSize);
 
-            Marshal.FreeHGlobal(pSize);
+            Marshal.FreeHGlobal(pBuffer);
         }
         //写端口命令，向设备指定地址写入 buffer 类型数据
         public override void WritePort(ulong uiAddress, byte[] buffer, uint piSize)
@@ -250,20 +250,20 @@ namespace GxIAPINET
                 throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, "Size should not be zero");
             }
             __CheckHandle();
-            nint pSize = Marshal.AllocHGlobal((int)piSize);
-            if (pSize == IntPtr.Zero)
+            nint pBuffer = Marshal.AllocHGlobal((int)piSize);
+            if (pBuffer == IntPtr.Zero)
             {
                 throw new CGalaxyException(-15, "Memory allocate failed");
             }
             // Copies the first piSize bytes of buffer into unmanaged memory. buffer must be at
             // least that long.
-            Marshal.Copy(buffer, 0, pSize, (int)piSize);
+            Marshal.Copy(buffer, 0, pBuffer, (int)piSize);
             ulong tempSize = (ulong)piSize;
-            int status = GxIAPI.GXWritePort(m_pHandle, uiAddress, pSize, ref tempSize);
+            int status = GxIAPI.GXWritePort(m_pHandle, uiAddress, pBuffer, ref tempSize);
 
             // Freed before the status check, so the block is released whether or not the write
             // succeeded.
-            Marshal.FreeHGlobal(pSize);
+            Marshal.FreeHGlobal(pBuffer);
             ErrorHelper.CheckGxErrorCode(status);
         }
         //读寄存器堆命令，连续读设备的多处寄存器域

@@ -5,11 +5,11 @@ namespace GxIAPINET
     internal partial class CGXFlatFieldCorrection : IGXFlatFieldCorrection, IDisposable
     {
         /// <summary>
-        /// m_objLockerHandle guards only the lazy creation of the native handle. m_objLockerIntface
+        /// m_objLockerHandle guards only the lazy creation of the native handle. m_objLockerInterface
         /// makes native calls on that handle one at a time.
         /// </summary>
         private object                  m_objLockerHandle = new object();
-        private object                  m_objLockerIntface = new object();
+        private object                  m_objLockerInterface = new object();
 
         /// <summary>
         /// Stays zero until the first call that needs it, so a new object holds no native handle.
@@ -30,7 +30,7 @@ namespace GxIAPINET
         {
             __CheckHandle();
 
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxFFCSetFrameCount(m_hFlatFieldCorrection, nFFCFrameCount), "DxFFCSetFrameCount");
             }
@@ -45,7 +45,7 @@ namespace GxIAPINET
             __CheckHandle();
 
             int nFFCCoefficientsSize = 0;
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxFFCGetCoefficientsSize(m_hFlatFieldCorrection, ref pstFFCParam, ref nFFCCoefficientsSize), "DxFFCGetCoefficientsSize");
             }
@@ -56,7 +56,7 @@ namespace GxIAPINET
         {
             __CheckHandle();
 
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxFFCCalculate(m_hFlatFieldCorrection, ref pstFFCParam, pFFCCoefficients, ref pnFFCCoefficientsSize), "DxFFCCalculate");
             }
@@ -69,7 +69,7 @@ namespace GxIAPINET
         {
             __CheckHandle();
 
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxFlatFieldCorrection(pSrcBuffer, pDstBuffer, nActualBits, ui64SrcWidth, ui64SrcHeight, pFFCCoefficients, ref pnFFCCoefficientsSize), "DxFlatFieldCorrection");
             }

@@ -5,11 +5,11 @@ namespace GxIAPINET
     internal partial class CGXImageFormatConvert : IGXImageFormatConvert, IDisposable
     {
         /// <summary>
-        /// m_objLockerHandle guards only the lazy creation of the handle. m_objLockerIntface makes
+        /// m_objLockerHandle guards only the lazy creation of the handle. m_objLockerInterface makes
         /// converter calls one at a time.
         /// </summary>
         private object                  m_objLockerHandle = new object();
-        private object                  m_objLockerIntface = new object();
+        private object                  m_objLockerInterface = new object();
         /// <summary>
         /// Cached output format. GetBufferSizeForConversion sizes with this value, so it stays
         /// GX_PIXEL_FORMAT_UNDEFINED until SetDstFormat or GetDstFormat runs.
@@ -43,7 +43,7 @@ namespace GxIAPINET
         public override void SetDstFormat(GX_PIXEL_FORMAT_ENTRY emPixelFormat)
         {
             __CheckHandle();
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSetOutputPixelFormat(m_hImgFormatConvert, emPixelFormat), "DxImageFormatConvertSetOutputPixelFormat");
                 // Cached after the native call, so a rejected format leaves the previous value in
@@ -56,7 +56,7 @@ namespace GxIAPINET
         {
             __CheckHandle();
             GX_PIXEL_FORMAT_ENTRY emPixelFormat = GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_UNDEFINED;
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetOutputPixelFormat(m_hImgFormatConvert, ref emPixelFormat), "DxImageFormatConvertGetOutputPixelFormat");
                 // Reading back also refreshes the cache that buffer sizing depends on.
@@ -68,7 +68,7 @@ namespace GxIAPINET
         public override void SetInterpolationType(GX_BAYER_CONVERT_TYPE_LIST emInterpolationType)
         {
             __CheckHandle();
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSetInterpolationType(m_hImgFormatConvert, emInterpolationType), "DxImageFormatConvertSetInterpolationType");
                 m_emBayerConvertType = emInterpolationType;
@@ -93,7 +93,7 @@ namespace GxIAPINET
             {
                 throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "ui64AlphaValue out of range");
             }
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSetAlphaValue(m_hImgFormatConvert, (byte)ui64AlphaValue), "DxImageFormatConvertSetAlphaValue");
                 m_nAlphaValue = ui64AlphaValue;
@@ -124,7 +124,7 @@ namespace GxIAPINET
             __CheckHandle();
 
             int nDstBufferSize = 0;
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, m_emImgPixelFormatDes, (uint)ui64SrcWidth, (uint)ui64SrcHeight, ref nDstBufferSize), "DxImageFormatConvertGetBufferSizeForConversion");
             }
@@ -153,7 +153,7 @@ namespace GxIAPINET
             }
 
             int nSrcBufferSize = 0;
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 // The sizing call made with the source format gives the source byte count that the
                 // convert call needs. Both calls sit in one lock so the converter's settings
@@ -173,7 +173,7 @@ namespace GxIAPINET
                 throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, "DX_PARAMETER_OUT_OF_BOUND");
             }
 
-            // This native call, like the one in SetYStep, is made outside m_objLockerIntface.
+            // This native call, like the one in SetYStep, is made outside m_objLockerInterface.
             ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSet3DCalibParam(m_hImgFormatConvert, pCalibParamBuffer, nBufferSize), "DxImageFormatConvertSet3DCalibParam");
             m_pCalibParamBuffer = pCalibParamBuffer;
         }
@@ -198,7 +198,7 @@ namespace GxIAPINET
         public override void SetValidBits(GX_VALID_BIT_LIST emValidBits)
         {
             __CheckHandle();
-            lock (m_objLockerIntface)
+            lock (m_objLockerInterface)
             {
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSetValidBits(m_hImgFormatConvert, emValidBits), "DxImageFormatConvertSetValidBits");
                 m_emValidBit = emValidBits;

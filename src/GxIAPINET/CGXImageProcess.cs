@@ -36,16 +36,16 @@ namespace GxIAPINET
         /// </summary>
         public override void CalculaLut(int nContrastParam, double dGamma, int nLightness, IntPtr pLut, ref int pnLutLength)
         {
-            UInt32 nLenth = (UInt32)pnLutLength;
-            ErrorHelper.CheckDxErrorCode(DxImageProc.DxCalcCameraLutBuffer(nContrastParam, dGamma, nLightness, pLut, ref nLenth), "DxCalcCameraLutBuffer");
-            pnLutLength = (int)nLenth;
+            UInt32 nLength = (UInt32)pnLutLength;
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxCalcCameraLutBuffer(nContrastParam, dGamma, nLightness, pLut, ref nLength), "DxCalcCameraLutBuffer");
+            pnLutLength = (int)nLength;
         }
 
         public override void ReadLutFile(string strLutFilePath, IntPtr pLut, ref int pnLutLength)
         {
-            UInt32 nLenth = (UInt32)pnLutLength;
-            ErrorHelper.CheckDxErrorCode(DxImageProc.DxReadLutFile(strLutFilePath, pLut, ref nLenth), "DxReadLutFile");
-            pnLutLength = (int)nLenth;
+            UInt32 nLength = (UInt32)pnLutLength;
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxReadLutFile(strLutFilePath, pLut, ref nLength), "DxReadLutFile");
+            pnLutLength = (int)nLength;
         }
 
         /// <summary>
@@ -54,10 +54,10 @@ namespace GxIAPINET
         /// </summary>
         public override void StaticDefectCorrection(IntPtr pInputBuffer, IntPtr pOutputBuffer, GX_STATIC_DEFECT_CORRECTION stGxDefectCorrection, IntPtr pDefectPosBuffer, UInt32 nDefectPosBufferSize)
         {
-            __PointerVaild(pInputBuffer);
-            __PointerVaild(pOutputBuffer);
-            __PointerVaild(pDefectPosBuffer);
-            __LengthVaild(nDefectPosBufferSize);
+            __PointerValid(pInputBuffer);
+            __PointerValid(pOutputBuffer);
+            __PointerValid(pDefectPosBuffer);
+            __LengthValid(nDefectPosBufferSize);
 
             // The public struct is copied field by field into the native layout.
             STATIC_DEFECT_CORRECTION dxDefectCorrectionParam = new STATIC_DEFECT_CORRECTION();
@@ -78,7 +78,7 @@ namespace GxIAPINET
         /// </summary>
         public override void ImageImprovment(ref GX_IMAGE_INFO stImgInfo, IntPtr pOutputBuf, IImageProcessConfig objCfg)
         {
-            __PointerVaild(pOutputBuf);
+            __PointerValid(pOutputBuf);
 
             if (objCfg == null)
             {
@@ -123,16 +123,16 @@ namespace GxIAPINET
             int nRet = 0;
             // RGB8 is processed in RGB order. Every other RGB-family format, BGR8 included, is
             // processed in BGR order.
-            DX_RGB_CHANNEL_ORDER emRGBList = DX_RGB_CHANNEL_ORDER.DX_ORDER_RGB;
+            DX_RGB_CHANNEL_ORDER emRGBChannelOrder = DX_RGB_CHANNEL_ORDER.DX_ORDER_RGB;
             CImageProcessConfig processConfig = objCfg as CImageProcessConfig;
-            bool isRGB = ImageHelper.GEV_IS_RGB8((uint)m_emPixelFormatEntry);
-            if (isRGB)
+            bool bIsRGB8 = ImageHelper.GEV_IS_RGB8((uint)m_emPixelFormatEntry);
+            if (bIsRGB8)
             {
-                emRGBList = DX_RGB_CHANNEL_ORDER.DX_ORDER_RGB;
+                emRGBChannelOrder = DX_RGB_CHANNEL_ORDER.DX_ORDER_RGB;
             }
             else
             {
-                emRGBList = DX_RGB_CHANNEL_ORDER.DX_ORDER_BGR;
+                emRGBChannelOrder = DX_RGB_CHANNEL_ORDER.DX_ORDER_BGR;
             }
             // The lock object comes from the config, so calls that share one config are serialised
             // on it.
@@ -152,40 +152,38 @@ namespace GxIAPINET
                 if (ImageHelper.GEV_IS_BGR8((uint)m_emPixelFormatEntry) || ImageHelper.GEV_IS_RGB8((uint)m_emPixelFormatEntry))
                 {
                     nRet = DxImageProc.DxImageImprovmentEx( stImgInfo.pInputBuffer, pOutputBuf, stImgInfo.nWidth, stImgInfo.nHeight,
-                                                            processConfig.GetColorCorrectionParam(), pContrastLut, pGammaLut, emRGBList);
+                                                            processConfig.GetColorCorrectionParam(), pContrastLut, pGammaLut, emRGBChannelOrder);
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageImprovmentEx");
                 }
 
                 // For RGB8, the improved image in pOutputBuf is converted to BGR8 through a
                 // temporary unmanaged buffer.
-                if (isRGB)
+                if (bIsRGB8)
                 {
                     __CheckHandle();
 
-                    int nDstBufferSize = 0;
-                    // Despite its name, nDstBufferSize holds the source-format size here, and
-                    // nSrcBufferSize below holds the BGR8 size.
-                    nRet = DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, ref nDstBufferSize);
+                    int nSrcBufferSize = 0;
+                    nRet = DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, ref nSrcBufferSize);
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertGetBufferSizeForConversion");
                     nRet = DxImageProc.DxImageFormatConvertSetOutputPixelFormat(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8);
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertSetOutputPixelFormat");
                     nRet = DxImageProc.DxImageFormatConvertSetValidBits(m_hImgFormatConvert, processConfig.GetValidBit());
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertSetValidBits");
 
-                    int nSrcBufferSize = 0;
-                    nRet = DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8, stImgInfo.nWidth, stImgInfo.nHeight, ref nSrcBufferSize);
+                    int nBGR8BufferSize = 0;
+                    nRet = DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8, stImgInfo.nWidth, stImgInfo.nHeight, ref nBGR8BufferSize);
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertGetBufferSizeForConversion");
                     // Freed on the error path before throwing, and after the copy on success.
-                    IntPtr pBuffer = Marshal.AllocHGlobal(nSrcBufferSize);
+                    IntPtr pBuffer = Marshal.AllocHGlobal(nBGR8BufferSize);
 
-                    nRet = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, pOutputBuf, nDstBufferSize, pBuffer, nSrcBufferSize, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, processConfig.IsConvertFlip());
+                    nRet = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, pOutputBuf, nSrcBufferSize, pBuffer, nBGR8BufferSize, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, processConfig.IsConvertFlip());
                     if (nRet != 0)
                     {
                         Marshal.FreeHGlobal(pBuffer);
                         ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertSetValidBits");
                     }
 
-                    UtilsHelper.Memcpy(pBuffer, nSrcBufferSize, pOutputBuf, nDstBufferSize);
+                    UtilsHelper.Memcpy(pBuffer, nBGR8BufferSize, pOutputBuf, nSrcBufferSize);
                     Marshal.FreeHGlobal(pBuffer);
                 }
                 else if (ImageHelper.GEV_IS_BGR8((uint)m_emPixelFormatEntry) && processConfig.IsConvertFlip())
@@ -199,20 +197,20 @@ namespace GxIAPINET
                     // the flip applied there, and then improved into pOutputBuf in BGR order.
                     __CheckHandle();
 
-                    int nDstBufferSize = 0;
-                    nRet = DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, ref nDstBufferSize);
+                    int nSrcBufferSize = 0;
+                    nRet = DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, ref nSrcBufferSize);
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertGetBufferSizeForConversion");
                     nRet = DxImageProc.DxImageFormatConvertSetOutputPixelFormat(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8);
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertSetOutputPixelFormat");
                     nRet = DxImageProc.DxImageFormatConvertSetValidBits(m_hImgFormatConvert, processConfig.GetValidBit());
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertSetValidBits");
 
-                    int nSrcBufferSize = 0;
-                    nRet = DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8, stImgInfo.nWidth, stImgInfo.nHeight, ref nSrcBufferSize);
+                    int nBGR8BufferSize = 0;
+                    nRet = DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8, stImgInfo.nWidth, stImgInfo.nHeight, ref nBGR8BufferSize);
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertGetBufferSizeForConversion");
-                    IntPtr pBuffer = Marshal.AllocHGlobal(nSrcBufferSize);
+                    IntPtr pBuffer = Marshal.AllocHGlobal(nBGR8BufferSize);
 
-                    nRet = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, stImgInfo.pInputBuffer, nDstBufferSize, pBuffer, nSrcBufferSize, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, processConfig.IsConvertFlip());
+                    nRet = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, stImgInfo.pInputBuffer, nSrcBufferSize, pBuffer, nBGR8BufferSize, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, processConfig.IsConvertFlip());
                     if (nRet != 0)
                     {
                         Marshal.FreeHGlobal(pBuffer);
@@ -221,7 +219,7 @@ namespace GxIAPINET
 
                     // The buffer is freed before the result is checked, so a failed improvement
                     // does not keep it allocated.
-                    nRet = DxImageProc.DxImageImprovmentEx(pBuffer, pOutputBuf, stImgInfo.nWidth, stImgInfo.nHeight, processConfig.GetColorCorrectionParam(), pContrastLut, pGammaLut, emRGBList);
+                    nRet = DxImageProc.DxImageImprovmentEx(pBuffer, pOutputBuf, stImgInfo.nWidth, stImgInfo.nHeight, processConfig.GetColorCorrectionParam(), pContrastLut, pGammaLut, emRGBChannelOrder);
                     Marshal.FreeHGlobal(pBuffer);
                     ErrorHelper.CheckDxErrorCode(nRet, "DxImageImprovmentEx");
                 }
@@ -390,7 +388,7 @@ namespace GxIAPINET
             }
         }
 
-        private void __PointerVaild(IntPtr pPoint)
+        private void __PointerValid(IntPtr pPoint)
         {
             if (IntPtr.Zero == pPoint)
             {
@@ -398,7 +396,7 @@ namespace GxIAPINET
             }
         }
 
-        private void __LengthVaild(Int64 i64Length)
+        private void __LengthValid(Int64 i64Length)
         {
             if (0 >= i64Length)
             {

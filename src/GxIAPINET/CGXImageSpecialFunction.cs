@@ -19,16 +19,16 @@ namespace GxIAPINET
         /// </summary>
         public override void CalculaLut(int nContrastParam, double dGamma, int nLightness, IntPtr pLut, ref int pnLutLength)
         {
-            UInt32 nLenth = (UInt32)pnLutLength;
-            ErrorHelper.CheckDxErrorCode(DxImageProc.DxCalcCameraLutBuffer(nContrastParam, dGamma, nLightness, pLut, ref nLenth), "DxCalcCameraLutBuffer");
-            pnLutLength = (int)nLenth;
+            UInt32 nLength = (UInt32)pnLutLength;
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxCalcCameraLutBuffer(nContrastParam, dGamma, nLightness, pLut, ref nLength), "DxCalcCameraLutBuffer");
+            pnLutLength = (int)nLength;
         }
 
         public override void ReadLutFile(string strLutFilePath, IntPtr pLut, ref int pnLutLength)
         {
-            UInt32 nLenth = (UInt32)pnLutLength;
-            ErrorHelper.CheckDxErrorCode(DxImageProc.DxReadLutFile(strLutFilePath, pLut, ref nLenth), "DxReadLutFile");
-            pnLutLength = (int)nLenth;
+            UInt32 nLength = (UInt32)pnLutLength;
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxReadLutFile(strLutFilePath, pLut, ref nLength), "DxReadLutFile");
+            pnLutLength = (int)nLength;
         }
 
     }

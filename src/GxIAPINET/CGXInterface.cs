@@ -16,10 +16,10 @@ namespace GxIAPINET
         /// </summary>
         private List<IGXDeviceInfo> m_listUpdateDeviceInfo = new List<IGXDeviceInfo>();
 
-        public CGXInterface(CGXInterfaceInfo ObjInterfaceInfo, IntPtr pHandle)
+        public CGXInterface(CGXInterfaceInfo objInterfaceInfo, IntPtr pHandle)
         {
             m_pHandle = pHandle;
-            m_objInterfaceInfo = ObjInterfaceInfo;
+            m_objInterfaceInfo = objInterfaceInfo;
             // The feature control uses the same handle as the interface.
             m_featureControl = new CGXFeatureControl(pHandle);
         }

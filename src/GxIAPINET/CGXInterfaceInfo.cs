@@ -33,7 +33,7 @@ namespace GxIAPINET
                 case GX_TL_TYPE_LIST.GX_TL_TYPE_GEV:
                     // Only element 0 of each address array is read, so only one address per field
                     // is exposed. The helpers turn the raw integers into dotted and MAC text.
-                    m_strSubnetIPAddress = UtilsHelper.UInt32ToIPString(stInterfaceInfo.ifInfo.stGEVIFInfo.nIp[0]);
+                    m_strIPAddress = UtilsHelper.UInt32ToIPString(stInterfaceInfo.ifInfo.stGEVIFInfo.nIp[0]);
                     m_strSubnetMask = UtilsHelper.UInt32ToIPString(stInterfaceInfo.ifInfo.stGEVIFInfo.nSubNetMask[0]);
                     m_strGateway = UtilsHelper.UInt32ToIPString(stInterfaceInfo.ifInfo.stGEVIFInfo.nGateWay[0]);
                     m_strMACAddress = UtilsHelper.UInt64ToMacString(stInterfaceInfo.ifInfo.stGEVIFInfo.nMacAddress[0]);
@@ -114,7 +114,7 @@ namespace GxIAPINET
         /// </summary>
         public string GetIP()
         {
-            return m_strSubnetIPAddress;
+            return m_strIPAddress;
         }
 
         public string GetSubnetMask()
@@ -141,7 +141,7 @@ namespace GxIAPINET
         private uint m_ui32InitFlag;
 
         private string m_strGateway;
-        private string m_strSubnetIPAddress;
+        private string m_strIPAddress;
         private string m_strSubnetMask;
         private string m_strMACAddress;
 

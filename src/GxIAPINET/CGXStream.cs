@@ -302,10 +302,10 @@ namespace GxIAPINET
             __CheckInit();
 
             // The native call reports a 32-bit size, which is widened to ulong.
-            uint nPaylodSize = 0;
-            ErrorHelper.CheckGxErrorCode(GxIAPI.GXGetPayLoadSize(m_pDeviceHandleDS, ref nPaylodSize));
+            uint nPayloadSize = 0;
+            ErrorHelper.CheckGxErrorCode(GxIAPI.GXGetPayLoadSize(m_pDeviceHandleDS, ref nPayloadSize));
 
-            return nPaylodSize;
+            return nPayloadSize;
         }
 
         public override void RegisterBuffer(IntPtr pBuffer, uint pBufferSize, IntPtr pUserParam)

@@ -13,7 +13,7 @@ namespace GxIAPINET
             m_pCbHandle = pHandle;
         }
 
-        public IntPtr GetHanlde()
+        public IntPtr GetHandle()
         {
             return m_pCbHandle;
         }

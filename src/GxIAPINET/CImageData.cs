@@ -359,7 +359,7 @@ namespace GxIAPINET
         /// <param name="objCfg">图像处理配置类(CImageProcessConfig)</param>
         public override IntPtr ImageProcess(IImageProcessConfig objCfg)
         {
-            GX_VALID_BIT_LIST emInValidBits = (GX_VALID_BIT_LIST)GX_VALID_BIT_LIST_INIT;
+            GX_VALID_BIT_LIST emValidBits = (GX_VALID_BIT_LIST)GX_VALID_BIT_LIST_INIT;
 
             IntPtr pImgProcessRGB24 = IntPtr.Zero;
 
@@ -370,8 +370,8 @@ namespace GxIAPINET
             }
             // The valid bits come from the configuration, not from an argument, and are checked
             // against the frame format the same way the conversion methods check them.
-            emInValidBits = objCfg.GetValidBit();
-            ImageHelper.CheckValidBit((GX_PIXEL_FORMAT_ENTRY)m_pFrameData.nPixelFormat, emInValidBits);
+            emValidBits = objCfg.GetValidBit();
+            ImageHelper.CheckValidBit((GX_PIXEL_FORMAT_ENTRY)m_pFrameData.nPixelFormat, emValidBits);
             // The cast assumes the configuration is a CImageProcessConfig. Any other
             // implementation of the interface throws an invalid-cast exception here.
             CImageProcessConfig objCImageCfg = (CImageProcessConfig)objCfg;
@@ -589,14 +589,14 @@ namespace GxIAPINET
             COLOR_IMG_PROCESS stColorImgProcess = default(COLOR_IMG_PROCESS);
             // The valid bits are read from the configuration; processing does not use the value
             // from ConvertToRaw8.
-            GX_VALID_BIT_LIST emInValidBits = (GX_VALID_BIT_LIST)GX_VALID_BIT_LIST_INIT;
+            GX_VALID_BIT_LIST emValidBits = (GX_VALID_BIT_LIST)GX_VALID_BIT_LIST_INIT;
             int nObjBufLen = m_pFrameData.nWidth * m_pFrameData.nHeight;
             int nDesBufLen = m_pFrameData.nWidth * m_pFrameData.nHeight * 3;
             if (0 >= nObjBufLen)
             {
                 throw new CGalaxyException(-11, "Buffer length should not be zero");
             }
-            emInValidBits = objCfg.GetValidBit();
+            emValidBits = objCfg.GetValidBit();
 
             //获取彩色图像处理所需参数
             __GetColorImgProcess(ref objCfg, ref stColorImgProcess);
@@ -620,7 +620,7 @@ namespace GxIAPINET
                 // Non-8-bit frames are reduced into a separate temporary buffer with its own
                 // format record, so the buffer returned by ConvertToRaw8 and its cache stay
                 // untouched.
-                __ConvertToRaw8(ref m_pConvertBit8Temp, ref m_emPixelFormatBit8Temp, emInValidBits);
+                __ConvertToRaw8(ref m_pConvertBit8Temp, ref m_emPixelFormatBit8Temp, emValidBits);
 
                 //图像处理
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxRaw8ImgProcess(m_pConvertBit8Temp, m_pProcessRGB24, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, ref stColorImgProcess), "DxRaw8ImgProcess");
@@ -673,13 +673,13 @@ namespace GxIAPINET
             // Mono processing follows the same steps as colour processing but uses the
             // MONO_IMG_PROCESS parameter set.
             MONO_IMG_PROCESS stMonoImgProcess = default(MONO_IMG_PROCESS);
-            GX_VALID_BIT_LIST emInValidBits = (GX_VALID_BIT_LIST)GX_VALID_BIT_LIST_INIT;
+            GX_VALID_BIT_LIST emValidBits = (GX_VALID_BIT_LIST)GX_VALID_BIT_LIST_INIT;
             int nObjBufLen = m_pFrameData.nWidth * m_pFrameData.nHeight;
             if (0 >= nObjBufLen)
             {
                 throw new CGalaxyException(-11, "Buffer length should not be zero");
             }
-            emInValidBits = objCfg.GetValidBit();
+            emValidBits = objCfg.GetValidBit();
 
             //获取单色图像处理所需参数
             __GetMonoImgProcess(ref objCfg, ref stMonoImgProcess);
@@ -700,7 +700,7 @@ namespace GxIAPINET
             }
             else
             {
-                __ConvertToRaw8(ref m_pConvertBit8Temp, ref m_emPixelFormatBit8Temp, emInValidBits);
+                __ConvertToRaw8(ref m_pConvertBit8Temp, ref m_emPixelFormatBit8Temp, emValidBits);
 
                 //图像处理
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxMono8ImgProcess(m_pConvertBit8Temp, m_pProcessRGB24, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, ref stMonoImgProcess), "DxMono8ImgProcess");
@@ -870,8 +870,7 @@ namespace GxIAPINET
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageImprovmentEx(m_pFrameData.pImgBuf, m_pProcessRGB24, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, objCfg.GetColorCorrectionParam(), pContrastLut, pGammaLut, emRGBChannelOrder), "DxImageImprovmentEx");
             }
 
-            nint nBufferSrcRGB24Matrix = IntPtr.Zero;
-            nint nBufferDstBgrMatrix = IntPtr.Zero;
+            nint pBufConvert = IntPtr.Zero;
             //数据量(包括BGR)
             int nSrcbufferSize = 0;
             int nDestbufferSize = 0;
@@ -895,15 +894,15 @@ namespace GxIAPINET
                     GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8,
                 (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, ref nDestbufferSize), "DxImageFormatConvertGetBufferSizeForConversion");
 
-                nBufferDstBgrMatrix = Marshal.AllocHGlobal(nDestbufferSize);
-                ErrorHelper.CheckPointer(nBufferDstBgrMatrix);
-                int emStatus = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, m_pProcessRGB24, nSrcbufferSize, nBufferDstBgrMatrix, nDestbufferSize,
+                pBufConvert = Marshal.AllocHGlobal(nDestbufferSize);
+                ErrorHelper.CheckPointer(pBufConvert);
+                int emStatus = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, m_pProcessRGB24, nSrcbufferSize, pBufConvert, nDestbufferSize,
                     emPixelFormatEntry, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, objCfg.IsConvertFlip());
 
                 // The result is copied back before the status is checked, and the temporary buffer
                 // is freed first, so a failing conversion does not keep the allocation.
-                UtilsHelper.Memcpy(nBufferDstBgrMatrix, nDestbufferSize, m_pProcessRGB24, nDesBufLen);
-                Marshal.FreeHGlobal(nBufferDstBgrMatrix);
+                UtilsHelper.Memcpy(pBufConvert, nDestbufferSize, m_pProcessRGB24, nDesBufLen);
+                Marshal.FreeHGlobal(pBufConvert);
                 ErrorHelper.CheckDxErrorCode(emStatus, "DxImageFormatConvert");
             }
             else
@@ -938,14 +937,12 @@ namespace GxIAPINET
                     ErrorHelper.CheckDxErrorCode(emConvertStatus, "DxImageFormatConvert");
                 }
 
-                nBufferSrcRGB24Matrix = pConvertBuffer;
-
-                int emStatus = DxImageProc.DxImageImprovmentEx(nBufferSrcRGB24Matrix, m_pProcessRGB24, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight,
+                int emStatus = DxImageProc.DxImageImprovmentEx(pConvertBuffer, m_pProcessRGB24, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight,
                         objCfg.GetColorCorrectionParam(), pContrastLut, pGammaLut, emRGBChannelOrder);
 
                 // The temporary buffer is freed before the enhancement status is checked, so it is
                 // released whether or not enhancement succeeded.
-                Marshal.FreeHGlobal(nBufferSrcRGB24Matrix);
+                Marshal.FreeHGlobal(pConvertBuffer);
                 ErrorHelper.CheckDxErrorCode(emStatus, "DxImageImprovmentEx");
             }
         }

@@ -50,7 +50,7 @@ namespace GxIAPINET
             m_stColorTransformFactor.fGain22 = 1.0f;
             
             // __GetLut computes the combined table from the parameters, not from these two tables.
-            __SetGammatLut();
+            __SetGammaLut();
             __SetContrastLut();
             __CalcCCParam();
             __GetLut();
@@ -122,7 +122,7 @@ namespace GxIAPINET
                     String.Format("GammaFactor Range is {0}~{1}", GAMMA_FACTOR_MIN, GAMMA_FACTOR_MAX));
             }
             // Both the gamma table and the combined table depend on the gamma parameter.
-            __SetGammatLut();
+            __SetGammaLut();
             __GetLut();
         }
 
@@ -327,7 +327,7 @@ namespace GxIAPINET
             m_stColorTransformFactor.fGain21 = 0.0f;
             m_stColorTransformFactor.fGain22 = 1.0f;
 
-            __SetGammatLut();
+            __SetGammaLut();
             __SetContrastLut();
             __CalcCCParam();
             __GetLut();
@@ -339,7 +339,7 @@ namespace GxIAPINET
         public override void Destory()
         {
             UtilsHelper.FreeHGlobal(ref m_pGammaLut);
-            UtilsHelper.FreeHGlobal(ref m_pContrasrLut);
+            UtilsHelper.FreeHGlobal(ref m_pContrastLut);
             UtilsHelper.FreeHGlobal(ref m_parrCC);
             UtilsHelper.FreeHGlobal(ref m_pProLut);
             m_nLutLength = 0;
@@ -405,7 +405,7 @@ namespace GxIAPINET
 
         public IntPtr GetContrastLut()
         {
-            return m_pContrasrLut;
+            return m_pContrastLut;
         }
 
         //获取一个彩色图像处理结构
@@ -452,27 +452,27 @@ namespace GxIAPINET
         {
             // Contrast, gamma, lightness, saturation and the transform go through setters so the
             // copy rebuilds its own tables from the copied values.
-            CImageProcessConfig stConfig = new CImageProcessConfig(m_nColorCorrectionParam);
+            CImageProcessConfig objConfig = new CImageProcessConfig(m_nColorCorrectionParam);
             //新拷贝一份图像处理配置
-            stConfig.SetContrastParam(this.m_nContrastFactor);
-            stConfig.SetGammaParam(this.m_dGammaFactor);
-            stConfig.SetLightnessParam(this.m_nLightnessFactor);
-            stConfig.SetSaturationParam(this.m_nSaturationFactor);
-            stConfig.SetUserCCParam(this.m_stColorTransformFactor);
+            objConfig.SetContrastParam(this.m_nContrastFactor);
+            objConfig.SetGammaParam(this.m_dGammaFactor);
+            objConfig.SetLightnessParam(this.m_nLightnessFactor);
+            objConfig.SetSaturationParam(this.m_nSaturationFactor);
+            objConfig.SetUserCCParam(this.m_stColorTransformFactor);
 
-            stConfig.m_emValidBits = this.m_emValidBits;
-            stConfig.m_bDefectivePixelCorrect = this.m_bDefectivePixelCorrect;
-            stConfig.m_bSharpness = this.m_bSharpness;
-            stConfig.m_dSharpFactor = this.m_dSharpFactor;
-            stConfig.m_bFlip = this.m_bFlip;
-            stConfig.m_bEnableAccelerate = this.m_bEnableAccelerate;
-            stConfig.m_nColorCorrectionParam = this.m_nColorCorrectionParam;
-            stConfig.m_bDenoise = this.m_bDenoise;
-            stConfig.m_bIsColorCorrection = this.m_bIsColorCorrection;
-            stConfig.m_bIsUserSetMode = this.m_bIsUserSetMode;
-            stConfig.m_emConvertType = this.m_emConvertType;
-            stConfig.m_bColorFilter = this.m_bColorFilter;
-            return stConfig;
+            objConfig.m_emValidBits = this.m_emValidBits;
+            objConfig.m_bDefectivePixelCorrect = this.m_bDefectivePixelCorrect;
+            objConfig.m_bSharpness = this.m_bSharpness;
+            objConfig.m_dSharpFactor = this.m_dSharpFactor;
+            objConfig.m_bFlip = this.m_bFlip;
+            objConfig.m_bEnableAccelerate = this.m_bEnableAccelerate;
+            objConfig.m_nColorCorrectionParam = this.m_nColorCorrectionParam;
+            objConfig.m_bDenoise = this.m_bDenoise;
+            objConfig.m_bIsColorCorrection = this.m_bIsColorCorrection;
+            objConfig.m_bIsUserSetMode = this.m_bIsUserSetMode;
+            objConfig.m_emConvertType = this.m_emConvertType;
+            objConfig.m_bColorFilter = this.m_bColorFilter;
+            return objConfig;
         }
         /// <summary>
         /// Builds the combined contrast, gamma and lightness table into pLut, allocating it on
@@ -510,7 +510,7 @@ namespace GxIAPINET
             }
         }
 
-        private void __SetGammatLut()
+        private void __SetGammaLut()
         {
             int nLength = 0;
             ErrorHelper.CheckDxErrorCode(DxImageProc.DxGetGammatLut(m_dGammaFactor, IntPtr.Zero, ref nLength), "DxGetGammatLut");
@@ -525,11 +525,11 @@ namespace GxIAPINET
         {
             int nLength = 0;
             ErrorHelper.CheckDxErrorCode(DxImageProc.DxGetContrastLut(m_nContrastFactor, IntPtr.Zero, ref nLength), "DxGetContrastLut");
-            if (IntPtr.Zero == m_pContrasrLut)
+            if (IntPtr.Zero == m_pContrastLut)
             {
-                m_pContrasrLut = Marshal.AllocHGlobal(nLength);
+                m_pContrastLut = Marshal.AllocHGlobal(nLength);
             }
-            ErrorHelper.CheckDxErrorCode(DxImageProc.DxGetContrastLut(m_nContrastFactor, m_pContrasrLut, ref nLength), "DxGetContrastLut");
+            ErrorHelper.CheckDxErrorCode(DxImageProc.DxGetContrastLut(m_nContrastFactor, m_pContrastLut, ref nLength), "DxGetContrastLut");
         }
 
         private void __CalcCCParam()
@@ -568,7 +568,7 @@ namespace GxIAPINET
 
         private Boolean m_bIsUserSetMode = false;
         private IntPtr m_pGammaLut = IntPtr.Zero;
-        private IntPtr m_pContrasrLut = IntPtr.Zero;
+        private IntPtr m_pContrastLut = IntPtr.Zero;
 
         //从Image Format Convert库导出的结构体
         private GX_BAYER_CONVERT_TYPE_LIST m_emConvertType;      ///< Bayer图像转换算法。

@@ -33,10 +33,10 @@ namespace GxIAPINET
         }
 
         /// <summary>
-        /// 检查调用DirectX函数返回值是否为0
+        /// 检查调用DxImageProc函数返回值是否为0
         /// </summary>
-        /// <param name="errorCode">DirectX函数返回值</param>
-        /// <param name="funcName">DirectX函数名称</param>
+        /// <param name="errorCode">DxImageProc函数返回值</param>
+        /// <param name="funcName">DxImageProc函数名称</param>
         public static void CheckDxErrorCode(int errorCode, string funcName)
         {
             // Any nonzero return is treated as failure and reported as a generic error with the

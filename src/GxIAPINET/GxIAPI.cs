@@ -42,7 +42,7 @@ namespace GxIAPINET
 
         [DllImport(DLL)] public static extern int GXGigEIpConfiguration(string pszDeviceMacAddress, GX_IP_CONFIGURE_MODE emIpConfigMode, string pszIpAddress, string pszSubnetMask, string pszDefaultGateway, string pszUserID);
         [DllImport(DLL)] public static extern int GXGigEForceIp(string pszDeviceMacAddress, string pszIpAddress, string pszSubnetMask, string pszDefaultGateway);
-        [DllImport(DLL)] public static extern int GXGigEResetDevice(string pszDeviceMacAddress, GX_RESET_DEVICE_MODE ui32FeatureInfo);
+        [DllImport(DLL)] public static extern int GXGigEResetDevice(string pszDeviceMacAddress, GX_RESET_DEVICE_MODE emResetMode);
         [DllImport(DLL)] public static extern int GXGigEIssueActionCommand(uint nDeviceKey, uint nGroupKey, uint nGroupMask, string pszBroadcastAddress, string pszSpecialAddress, uint nTimeoutMs, ref uint pnNumResults, IntPtr pResultList);
         [DllImport(DLL)] public static extern int GXGigEIssueScheduledActionCommand(uint nDeviceKey, uint nGroupKey, uint nGroupMask, ulong nActionTime, string pszBroadcastAddress, string pszSpecialAddress, uint nTimeoutMs, ref uint pnNumResults, IntPtr pResultList);
 
