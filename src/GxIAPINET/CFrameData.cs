@@ -169,8 +169,7 @@ namespace GxIAPINET
         /// </summary>
         public override void GetBuffer(byte[] pDstBuffer)
         {
-            int nImgSize = m_pFrameData.nImgSize;
-            Marshal.Copy(m_pFrameData.pImgBuf, pDstBuffer, 0, nImgSize);
+            Marshal.Copy(m_pFrameData.pImgBuf, pDstBuffer, 0, m_pFrameData.nImgSize);
         }
         public override IntPtr GetUserParam()
         {
@@ -329,8 +328,7 @@ namespace GxIAPINET
                     // This branch returns from inside the lock. The other branches fall through to
                     // the common return.
                     __RGBImgProcess(ref objCImageCfg);
-                    pRgb = m_pProcessRGB24;
-                    return pRgb;
+                    return m_pProcessRGB24;
                 }
                 else if (ImageHelper.GEV_IS_GRAY((UInt32)m_pFrameData.nPixelFormat))
                 {
@@ -816,7 +814,7 @@ namespace GxIAPINET
             bool bIsSame = false;
             if (null == m_imageProcessConfig)
             {
-                m_imageProcessConfig = (CImageProcessConfig)objCfg.Clone();
+                m_imageProcessConfig = objCfg.Clone();
                 return bIsSame;
             }
 
@@ -855,7 +853,6 @@ namespace GxIAPINET
         /// </summary>
         private void __GetColorImgProcess(ref CImageProcessConfig objCfg, ref COLOR_IMG_PROCESS stColorImgProcess)
         {
-            CImageProcessConfig objCImageCfg = objCfg;
             GX_BAYER_CONVERT_TYPE_LIST emConvertType = objCfg.GetConvertType();
             GX_PIXEL_COLOR_FILTER emPixelColorFilter = ImageHelper.GetPixelColorFilter((GX_PIXEL_FORMAT_ENTRY)m_pFrameData.nPixelFormat);
             //GetLut
@@ -863,7 +860,7 @@ namespace GxIAPINET
             //在这些函数内部去处理
             __CalcCCParam(ref objCfg);
 
-            stColorImgProcess.bAccelerate = Convert.ToByte(objCImageCfg.IsAccelerate());
+            stColorImgProcess.bAccelerate = Convert.ToByte(objCfg.IsAccelerate());
             stColorImgProcess.bDefectivePixelCorrect = Convert.ToByte(objCfg.IsDefectivePixelCorrect());
             stColorImgProcess.bDenoise = Convert.ToByte(objCfg.IsDenoise());
             stColorImgProcess.bFlip = Convert.ToByte(objCfg.IsConvertFlip());
@@ -884,12 +881,11 @@ namespace GxIAPINET
         /// </summary>
         private void __GetMonoImgProcess(ref CImageProcessConfig objCfg, ref MONO_IMG_PROCESS stMonoImgProcess)
         {
-            CImageProcessConfig objCImageCfg = objCfg;
 
             //GetLut
             __GetLut(ref objCfg);
 
-            stMonoImgProcess.bAccelerate = Convert.ToByte(objCImageCfg.IsAccelerate());
+            stMonoImgProcess.bAccelerate = Convert.ToByte(objCfg.IsAccelerate());
             stMonoImgProcess.bDefectivePixelCorrect = Convert.ToByte(objCfg.IsDefectivePixelCorrect());
             stMonoImgProcess.bSharpness = Convert.ToByte(objCfg.IsSharpen());
             stMonoImgProcess.fSharpFactor = (float)objCfg.GetSharpenParam();

@@ -424,15 +424,13 @@ namespace GxIAPINET
         public override IGXImageFormatConvert CreateImageFormatConvert()
         {
             __CheckInit();
-            CGXImageFormatConvert cPtrGXImageFormatConvert = new CGXImageFormatConvert();
-            return cPtrGXImageFormatConvert;
+            return new CGXImageFormatConvert();
         }
         // 创建图像特殊功能类
         public override IGXImageSpecialFunction CreateImageSpecialFunction()
         {
             __CheckInit();
-            CGXImageSpecialFunction cPtrGXImageSpecialFunction = new CGXImageSpecialFunction();
-            return cPtrGXImageSpecialFunction;
+            return new CGXImageSpecialFunction();
         }
         //更新所有设备列表，包含所有GEV\U3V\CAMERALINK设备
         public override void UpdateAllDeviceListEx(ulong nTLType, uint nTimeout, List<IGXDeviceInfo> listDeviceInfo)
@@ -497,8 +495,7 @@ namespace GxIAPINET
         public override IGXImageProcess CreateImageProcess()
         {
             __CheckInit();
-            CGXImageProcess cPtrGXImageProcess = new CGXImageProcess();
-            return cPtrGXImageProcess;
+            return new CGXImageProcess();
         }
 
         //更新接口 CGXInterface

@@ -231,8 +231,7 @@ namespace GxIAPINET
         {
             // Copies the whole raw payload (GetPayloadSize bytes), so the destination array must
             // hold at least that many: 307200 for 640 × 480 Mono8, twice that for Mono12.
-            UInt32 nImageSize = (UInt32)m_pFrameData.nImgSize;
-            Marshal.Copy(m_pFrameData.pImgBuf, pDstBuffer, 0, (Int32)nImageSize);
+            Marshal.Copy(m_pFrameData.pImgBuf, pDstBuffer, 0, m_pFrameData.nImgSize);
         }
 
         /// <summary>
@@ -282,10 +281,10 @@ namespace GxIAPINET
                 }
 
                 //得到转换图像大小
-                UInt32 nImageSize = (UInt32)(m_pFrameData.nWidth * m_pFrameData.nHeight);
+                int nImageSize = m_pFrameData.nWidth * m_pFrameData.nHeight;
                 // Copies width × height bytes, one byte per pixel. For example, 1920 × 1080 needs
                 // a destination of at least 2073600 bytes.
-                Marshal.Copy(m_pConvertBit8, pDstBuffer, 0, (int)nImageSize);
+                Marshal.Copy(m_pConvertBit8, pDstBuffer, 0, nImageSize);
 
                 m_emValidBits8 = emValidBits;
             }
@@ -348,8 +347,8 @@ namespace GxIAPINET
                 m_bFlip24 = bFlip;
 
                 //得到转换图像大小
-                UInt32 nImageSize = (UInt32)(m_pFrameData.nWidth * m_pFrameData.nHeight * 3);
-                Marshal.Copy(m_pConvertRGB24, pDstBuffer, 0, (int)nImageSize);
+                int nImageSize = m_pFrameData.nWidth * m_pFrameData.nHeight * 3;
+                Marshal.Copy(m_pConvertRGB24, pDstBuffer, 0, nImageSize);
             }
         }
 
@@ -382,9 +381,7 @@ namespace GxIAPINET
                 if (ImageHelper.GEV_IS_RGB((UInt32)m_pFrameData.nPixelFormat))
                 {
                     __RGBImgProcess(ref objCImageCfg);
-                    pImgProcessRGB24 = m_pProcessRGB24;
-
-                    return pImgProcessRGB24;
+                    return m_pProcessRGB24;
                 }
                 else if (ImageHelper.GEV_IS_GRAY((UInt32)m_pFrameData.nPixelFormat))
                 {
@@ -435,7 +432,7 @@ namespace GxIAPINET
             // conversion that goes through the same reference.
             if (IntPtr.Zero == pBufferBit8)
             {
-                pBufferBit8 = (IntPtr)Marshal.AllocHGlobal(nObjBufLen);
+                pBufferBit8 = Marshal.AllocHGlobal(nObjBufLen);
 
             }
             //图像像素格式
@@ -510,7 +507,7 @@ namespace GxIAPINET
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertSetOutputPixelFormat(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8), "DxImageFormatConvertSetOutputPixelFormat");
 
                 //获取当前图像像素格式数据所需要的buffer长度
-                ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, (GX_PIXEL_FORMAT_ENTRY)m_emPixelFormatRGB24, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, ref nSrcbufferSize), "DxImageFormatConvertGetBufferSizeForConversion");
+                ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, m_emPixelFormatRGB24, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, ref nSrcbufferSize), "DxImageFormatConvertGetBufferSizeForConversion");
 
                 //获取当前图像像素格式数据转换后的buffer长度
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, GX_PIXEL_FORMAT_ENTRY.GX_PIXEL_FORMAT_BGR8, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, ref nDestbufferSize), "DxImageFormatConvertGetBufferSizeForConversion");
@@ -535,7 +532,7 @@ namespace GxIAPINET
             else
             {
                 //获取当前图像像素格式数据所需要的buffer长度
-                ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, (GX_PIXEL_FORMAT_ENTRY)m_emPixelFormatRGB24, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, ref nSrcbufferSize), "DxImageFormatConvertGetBufferSizeForConversion");
+                ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert, m_emPixelFormatRGB24, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, ref nSrcbufferSize), "DxImageFormatConvertGetBufferSizeForConversion");
 
                 //获取当前图像像素格式数据转换后的buffer长度
                 ErrorHelper.CheckDxErrorCode(DxImageProc.DxImageFormatConvertGetBufferSizeForConversion(m_hImgFormatConvert,
@@ -776,18 +773,17 @@ namespace GxIAPINET
         /// <param name="stColorImgProcess">彩色图像处理参数</param>
         private void __GetColorImgProcess(ref CImageProcessConfig objCfg, ref COLOR_IMG_PROCESS stColorImgProcess)
         {
-            CImageProcessConfig objCImgCfg = objCfg;
 
             //转换图像使用的方法 0：邻近插值，1：双线性插值
             GX_BAYER_CONVERT_TYPE_LIST emConvertType = objCfg.GetConvertType();
             //Bayer格式
-            GX_PIXEL_COLOR_FILTER emBayer = ImageHelper.GetPixelColorFilter((GX_PIXEL_FORMAT_ENTRY)(UInt32)m_pFrameData.nPixelFormat);
+            GX_PIXEL_COLOR_FILTER emBayer = ImageHelper.GetPixelColorFilter((GX_PIXEL_FORMAT_ENTRY)m_pFrameData.nPixelFormat);
             //创建所需lut表
             __GetLut(ref objCfg);
             //计算颜色矫正所需参数
             __CalcCCParam(ref objCfg);
 
-            stColorImgProcess.bAccelerate = Convert.ToByte(objCImgCfg.IsAccelerate());
+            stColorImgProcess.bAccelerate = Convert.ToByte(objCfg.IsAccelerate());
             stColorImgProcess.bDefectivePixelCorrect = Convert.ToByte(objCfg.IsDefectivePixelCorrect());
             stColorImgProcess.bDenoise = Convert.ToByte(objCfg.IsDenoise());
             stColorImgProcess.bFlip = Convert.ToByte(objCfg.IsConvertFlip());
@@ -797,7 +793,7 @@ namespace GxIAPINET
             stColorImgProcess.fSharpFactor = (float)objCfg.GetSharpenParam();
             stColorImgProcess.parrCC = m_parrCC;
             // The colour-correction length is fixed at 9 × 2 = 18.
-            stColorImgProcess.nCCBufLength = (ushort)9 * 2;
+            stColorImgProcess.nCCBufLength = 9 * 2;
             stColorImgProcess.pProLut = m_pProLut;
             stColorImgProcess.nLutLength = m_nLutLength;
         }
@@ -809,12 +805,11 @@ namespace GxIAPINET
         /// <param name="stMonoImgProcess">单色图像处理参数</param>
         private void __GetMonoImgProcess(ref CImageProcessConfig objCfg, ref MONO_IMG_PROCESS stMonoImgProcess)
         {
-            CImageProcessConfig objCImgCfg = objCfg;
 
             //创建所需lut表
             __GetLut(ref objCfg);
 
-            stMonoImgProcess.bAccelerate = Convert.ToByte(objCImgCfg.IsAccelerate());
+            stMonoImgProcess.bAccelerate = Convert.ToByte(objCfg.IsAccelerate());
             stMonoImgProcess.bDefectivePixelCorrect = Convert.ToByte(objCfg.IsDefectivePixelCorrect());
             stMonoImgProcess.bSharpness = Convert.ToByte(objCfg.IsSharpen());
             stMonoImgProcess.fSharpFactor = (float)objCfg.GetSharpenParam();

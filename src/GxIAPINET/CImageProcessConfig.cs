@@ -412,13 +412,12 @@ namespace GxIAPINET
         public COLOR_IMG_PROCESS GetColorImgProcess(GX_PIXEL_COLOR_FILTER emLayOut)
         {
             COLOR_IMG_PROCESS stColorImg = new COLOR_IMG_PROCESS();
-            GX_BAYER_CONVERT_TYPE_LIST emType = m_emConvertType;
             stColorImg.bAccelerate = Convert.ToByte(IsAccelerate());
             stColorImg.bDefectivePixelCorrect = Convert.ToByte(IsDefectivePixelCorrect());
             stColorImg.bDenoise = Convert.ToByte(IsDenoise());
             stColorImg.bFlip = Convert.ToByte(IsConvertFlip());
             stColorImg.bSharpness = Convert.ToByte(IsSharpen());
-            stColorImg.cvType = emType;
+            stColorImg.cvType = m_emConvertType;
             stColorImg.emLayOut = emLayOut;
             stColorImg.fSharpFactor = (float)GetSharpenParam();
             // The colour-correction buffer length is fixed at 18 here.

@@ -18,8 +18,7 @@ namespace GxIAPINET
             // GetBytes gives little-endian order on usual hosts; reversing puts the most
             // significant byte first. For example 0xC0A80001 becomes 192.168.0.1.
             Array.Reverse(ipArray);
-            IPAddress ip = new IPAddress(ipArray);
-            return ip.ToString();
+            return new IPAddress(ipArray).ToString();
         }
 
         //由MacAddress的UInt64类型，获取Mac字符串
