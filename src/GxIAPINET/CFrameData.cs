@@ -589,7 +589,7 @@ namespace GxIAPINET
                     m_hImgFormatConvert, m_pFrameData.pImgBuf, nInBufLen, pBufProcess,
                     nProcessBufLen, enuPixelFormat, (uint)m_pFrameData.nWidth,
                     (uint)m_pFrameData.nHeight, objCImageCfg.IsConvertFlip());
-                if (nConvertRet != 0)
+                if (nConvertRet != (int)DX_STATUS.DX_OK)
                 {
                     Marshal.FreeHGlobal(pBufProcess);
                     ErrorHelper.CheckDxErrorCode(nConvertRet, "DxImageFormatConvert");

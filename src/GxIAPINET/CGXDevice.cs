@@ -110,7 +110,7 @@ namespace GxIAPINET
 			// accepted and ID 2 throws -11.
 			if (nStreamID >= m_streamVec.Length)
 			{
-				throw new CGalaxyException(-11, "nStreamID exceeds maximum limit");
+				throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "nStreamID exceeds maximum limit");
 			}
 			
 			// This always returns the cached object for that index, so repeated calls for the same
@@ -203,7 +203,7 @@ namespace GxIAPINET
 			// on this when no offline callback was ever registered.
 			if(hCallback == null)
 			{
-				throw new CGalaxyException(-5, "");
+				throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, "");
 			}
 			ErrorHelper.CheckInit();
 			__CheckIsOpened();
@@ -377,7 +377,7 @@ namespace GxIAPINET
 				}
 				else
 				{
-					throw new CGalaxyException(-1, "ColorCorrectionParam does not support read.");
+					throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_ERROR, "ColorCorrectionParam does not support read.");
 				}
 			}
 			else
@@ -474,7 +474,7 @@ namespace GxIAPINET
 			{
 				// Every public method except Close and the null-handle check runs this guard after
 				// ErrorHelper.CheckInit.
-				throw new CGalaxyException(-7, "It is forbidden to call the interface after turning off the device");
+				throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "It is forbidden to call the interface after turning off the device");
 			}
 		}
 	}

@@ -363,12 +363,12 @@ namespace GxIAPINET
         {
             if (!IsImplemented(strFeatureName))
             {
-                throw new CGalaxyException(-12, string.Format("{0} is unimplemented", strFeatureName));
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_NOT_IMPLEMENTED, string.Format("{0} is unimplemented", strFeatureName));
             }
 
             if (GetFeatureType(strFeatureName) != type)
             {
-                throw new CGalaxyException(-7, string.Format("The type of \"{0}\" is not {1}", strFeatureName, type));
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, string.Format("The type of \"{0}\" is not {1}", strFeatureName, type));
             }
         }
     

@@ -177,7 +177,7 @@ namespace GxIAPINET
                     IntPtr pBuffer = Marshal.AllocHGlobal(nBGR8BufferSize);
 
                     nRet = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, pOutputBuf, nSrcBufferSize, pBuffer, nBGR8BufferSize, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, processConfig.IsConvertFlip());
-                    if (nRet != 0)
+                    if (nRet != (int)DX_STATUS.DX_OK)
                     {
                         Marshal.FreeHGlobal(pBuffer);
                         ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertSetValidBits");
@@ -211,7 +211,7 @@ namespace GxIAPINET
                     IntPtr pBuffer = Marshal.AllocHGlobal(nBGR8BufferSize);
 
                     nRet = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, stImgInfo.pInputBuffer, nSrcBufferSize, pBuffer, nBGR8BufferSize, m_emPixelFormatEntry, stImgInfo.nWidth, stImgInfo.nHeight, processConfig.IsConvertFlip());
-                    if (nRet != 0)
+                    if (nRet != (int)DX_STATUS.DX_OK)
                     {
                         Marshal.FreeHGlobal(pBuffer);
                         ErrorHelper.CheckDxErrorCode(nRet, "DxImageFormatConvertSetValidBits");

@@ -108,7 +108,7 @@ namespace GxIAPINET
             __CheckInit();
             if (m_bIsRegCallback)
             {
-                throw new CGalaxyException(-7, "Can't call GetImage after register capture callback");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "Can't call GetImage after register capture callback");
             }
 
             ulong ullPayLoadSize = GetPayloadSize();
@@ -143,7 +143,7 @@ namespace GxIAPINET
 
             if (m_bIsRegCallback)
             {
-                throw new CGalaxyException(-7, "Can't call GetImage after register capture callback");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "Can't call GetImage after register capture callback");
             }
 
             ulong ullPayLoadSize = GetPayloadSize();
@@ -174,12 +174,12 @@ namespace GxIAPINET
 
             if (m_bIsRegCallback)
             {
-                throw new CGalaxyException(-7, "Can't call DQBuf after register capture callback");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "Can't call DQBuf after register capture callback");
             }
 
             if (!m_bIsStartGrab)
             {
-                throw new CGalaxyException(-7, "Can't call DQBuf before start grab");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "Can't call DQBuf before start grab");
             }
 
             return __DQBuf(nTimeout);
@@ -191,12 +191,12 @@ namespace GxIAPINET
 
             if (m_bIsRegCallback)
             {
-                throw new CGalaxyException(-7, "Can't call QBuf after register capture callback");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "Can't call QBuf after register capture callback");
             }
 
             if (!m_bIsStartGrab)
             {
-                throw new CGalaxyException(-7, "Can't call QBuf before start grab");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "Can't call QBuf before start grab");
             }
 
             // Only CFrameData instances made by this stream are accepted. Any other IFrameData
@@ -206,7 +206,7 @@ namespace GxIAPINET
             IntPtr pBuf = pMyFrameData.GetFrameBuffer();
             if (pBuf == IntPtr.Zero)
             {
-                throw new CGalaxyException(-1, "Invalid buffer Id");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_ERROR, "Invalid buffer Id");
             }
 
             ErrorHelper.CheckGxErrorCode(GxIAPI.GXQBuf(m_pDeviceHandleRemote, pBuf));
@@ -275,13 +275,13 @@ namespace GxIAPINET
             // A buffer count of zero is rejected before it reaches the native layer.
             if (nBufferNum == 0)
             {
-                throw new CGalaxyException(-5, "The parameter Invalid");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, "The parameter Invalid");
             }
 
             // The buffer count can only change while the stream is stopped.
             if (m_bIsStartGrab)
             {
-                throw new CGalaxyException(-7, "Can't set acqusition buffer number when acqusition");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "Can't set acqusition buffer number when acqusition");
             }
 
             ErrorHelper.CheckGxErrorCode(GxIAPI.GXSetAcqusitionBufferNumber(m_pDeviceHandleRemote, nBufferNum));
@@ -362,7 +362,7 @@ namespace GxIAPINET
                 // when there is no wrapper free to return it in.
                 if (m_queueImgData.Count == 0)
                 {
-                    throw new CGalaxyException(-11, "ImgData queue length is 0");
+                    throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "ImgData queue length is 0");
                 }
             }
             
@@ -391,7 +391,7 @@ namespace GxIAPINET
             ErrorHelper.CheckInit();
             if (m_pDeviceHandleDS == IntPtr.Zero || m_pDeviceHandleRemote == IntPtr.Zero)
             {
-                throw new CGalaxyException(-7, "NULL pointer dereferenced");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "NULL pointer dereferenced");
             }
         }
 

@@ -365,7 +365,7 @@ namespace GxIAPINET
             // A null configuration is rejected with code -5 before anything is read from it.
             if (null == objCfg)
             {
-                throw new CGalaxyException(-5, "NULL pointer dereferenced");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, "NULL pointer dereferenced");
             }
             // The valid bits come from the configuration, not from an argument, and are checked
             // against the frame format the same way the conversion methods check them.
@@ -420,12 +420,12 @@ namespace GxIAPINET
             int nObjBufLen = (m_pFrameData.nWidth * m_pFrameData.nHeight);
             if (0 >= nObjBufLen)
             {
-                throw new CGalaxyException(-11, "Buffer length should not be zero");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "Buffer length should not be zero");
             }
             // RGB frames cannot be reduced to 8 bits here, so the call throws code -7.
             if (ImageHelper.GEV_IS_RGB((UInt32)m_pFrameData.nPixelFormat))
             {
-                throw new CGalaxyException(-7, "Invalid operation");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_CALL, "Invalid operation");
             }
 
             // The buffer is allocated once at width × height bytes and reused by every later
@@ -488,7 +488,7 @@ namespace GxIAPINET
             int nDesBufLen = m_pFrameData.nWidth * m_pFrameData.nHeight * 3;
             if (0 >= nObjBufLen)
             {
-                throw new CGalaxyException(-11, "Buffer length should not be zero");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "Buffer length should not be zero");
             }
             // The RGB24 buffer is allocated once and kept for the object's lifetime. Its size
             // comes from the frame's dimensions at the first conversion.
@@ -591,7 +591,7 @@ namespace GxIAPINET
             int nDesBufLen = m_pFrameData.nWidth * m_pFrameData.nHeight * 3;
             if (0 >= nObjBufLen)
             {
-                throw new CGalaxyException(-11, "Buffer length should not be zero");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "Buffer length should not be zero");
             }
             emValidBits = objCfg.GetValidBit();
 
@@ -674,7 +674,7 @@ namespace GxIAPINET
             int nObjBufLen = m_pFrameData.nWidth * m_pFrameData.nHeight;
             if (0 >= nObjBufLen)
             {
-                throw new CGalaxyException(-11, "Buffer length should not be zero");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_OUT_OF_RANGE, "Buffer length should not be zero");
             }
             emValidBits = objCfg.GetValidBit();
 
@@ -848,7 +848,7 @@ namespace GxIAPINET
             // throws code -5 before any work is done.
             if (IntPtr.Zero == pGammaLut || IntPtr.Zero == pContrastLut)
             {
-                throw new CGalaxyException(-5, "{NULL pointer dereferenced pGammaLut}");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_INVALID_PARAMETER, "{NULL pointer dereferenced pGammaLut}");
             }
 
             // 创建rgb数据buffer
@@ -926,7 +926,7 @@ namespace GxIAPINET
                 ErrorHelper.CheckPointer(pConvertBuffer);
                 int emConvertStatus = DxImageProc.DxImageFormatConvert(m_hImgFormatConvert, m_pFrameData.pImgBuf, nSrcbufferSize, pConvertBuffer, nRGBDestbufferSize,
                             emPixelFormatEntry, (UInt32)m_pFrameData.nWidth, (UInt32)m_pFrameData.nHeight, objCfg.IsConvertFlip());
-                if (emConvertStatus != 0)
+                if (emConvertStatus != (int)DX_STATUS.DX_OK)
                 {
                     Marshal.FreeHGlobal(pConvertBuffer);
                     ErrorHelper.CheckDxErrorCode(emConvertStatus, "DxImageFormatConvert");
@@ -991,7 +991,7 @@ namespace GxIAPINET
             if (m_pFrameData.pChunkDataHandle == 0)
             {
                 //帧数据中不包含chunk数据，需要在设备打开之前将chunk的开关打开
-                throw new CGalaxyException(-12, "chunk data is not implemented!");
+                throw new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_NOT_IMPLEMENTED, "chunk data is not implemented!");
             }
 
             // The feature-control object is created on the first call and returned on every later

@@ -420,8 +420,7 @@ namespace GxIAPINET
             stColorImg.cvType = m_emConvertType;
             stColorImg.emLayOut = emLayOut;
             stColorImg.fSharpFactor = (float)GetSharpenParam();
-            // The colour-correction buffer length is fixed at 18 here.
-            stColorImg.nCCBufLength = 18;
+            stColorImg.nCCBufLength = CC_PARAM_LENGTH;
             stColorImg.nLutLength = m_nLutLength;
             stColorImg.parrCC = m_parrCC;
             stColorImg.pProLut = m_pProLut;
@@ -546,17 +545,17 @@ namespace GxIAPINET
         /// </summary>
         private object m_lock = new object();
 
-        private int m_nContrastFactor = 0;
-        private double m_dGammaFactor = 1.0;
-        private int m_nLightnessFactor = 0;
-        private int m_nSaturationFactor = 64;
+        private int m_nContrastFactor = CONTRAST_FACTOR_DEFAULT;
+        private double m_dGammaFactor = GAMMA_FACTOR_DEFAULT;
+        private int m_nLightnessFactor = LIGHTNESS_FACTOR_DEFAULT;
+        private int m_nSaturationFactor = SATURATION_FACTOR_DEFAULT;
         //图像处理相关参数结构体
         private GX_VALID_BIT_LIST m_emValidBits;
         private Boolean m_bDefectivePixelCorrect;
         //锐化标位
         private Boolean m_bSharpness;
         //锐化参数
-        private double m_dSharpFactor = 0.1;
+        private double m_dSharpFactor = SHARP_FACTOR_DEFAULT;
         //镜像标志位
         private Boolean m_bFlip;
         private Boolean m_bEnableAccelerate;

@@ -41,7 +41,7 @@ namespace GxIAPINET
         {
             // Any nonzero return is treated as failure and reported as a generic error with the
             // function name and raw code.
-            if (errorCode != 0)
+            if (errorCode != (int)DX_STATUS.DX_OK)
             {
                 throw (new CGalaxyException((int)GX_STATUS_LIST.GX_STATUS_ERROR,
                     "Call interface function \"" + funcName 
