@@ -125,8 +125,8 @@ namespace GxIAPINET
 			m_strDisplayName = stDeviceInfo.chDisplayName;
 			m_strDeviceID = stDeviceInfo.chDeviceID;
 			m_strUserID = stDeviceInfo.chUserDefinedName;
-			// Signed fields are cast to UInt32, so negative values become large unsigned values
-			// before being formatted as IP strings.
+			// The 64-bit fields are cast to UInt32, keeping their low 32 bits, before being
+			// formatted as IP strings.
 			m_strIP = UtilsHelper.UInt32ToIPString((UInt32)stDeviceInfo.nCurrentIp);
 			m_strSubnetMask = UtilsHelper.UInt32ToIPString((UInt32)stDeviceInfo.nCurrentSubNetMask);
 			m_strGateway = UtilsHelper.UInt32ToIPString((UInt32)stDeviceInfo.nDefaultGateWay);

@@ -205,7 +205,7 @@ namespace GxIAPINET
 
                 // When a cached entry matches the IP, that entry is reused. The interface comes
                 // from matching the device's parent handle against the cached interfaces. If
-                // nothing matches, cInterface stays null, and if several match, the last one wins.
+                // nothing matches, cGXInterface stays null, and if several match, the last one wins.
                 foreach (CGXDeviceInfo info in m_listGxDeviceInfo)
                 {
                     if (info.GetIP() == strIP)
