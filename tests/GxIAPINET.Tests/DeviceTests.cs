@@ -9,7 +9,6 @@ namespace GxIAPINET.Tests
     /// </summary>
     public class DeviceTests : TestBase
     {
-        private const string GigEMAC = "00-AB-12-34-00-01";
         private const string GigEIP = "127.0.0.10";
 
         [Fact]

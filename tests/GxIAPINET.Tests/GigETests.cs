@@ -11,7 +11,6 @@ namespace GxIAPINET.Tests
     /// </summary>
     public class GigETests : TestBase
     {
-        private const string GigEMAC = "00-AB-12-34-00-01";
         private const string Mask = "255.255.255.0";
 
         private IGXDeviceInfo __FindGigE(bool bAll = false)

@@ -17,6 +17,7 @@ namespace GxIAPINET.Tests
     {
         public const string GigESN = "SG0001";
         public const string UsbSN = "SU0001";
+        public const string GigEMAC = "00-AB-12-34-00-01";
 
         protected readonly IGXFactory Factory = IGXFactory.GetInstance();
 
